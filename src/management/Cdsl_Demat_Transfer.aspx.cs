@@ -13,12 +13,9 @@ using BusinessLogicLayer;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using DevExpress.Web.ASPxClasses;
-using DevExpress.Web.ASPxTreeList;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
-using DevExpress.XtraPrinting;
 using System.Data.OleDb;
-using BusinessLogicLayer.GenericFunction;
 
 
 public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState, System.Web.UI.ICallbackEventHandler

@@ -12,6 +12,7 @@ using System.Xml.Linq;
 using System.Data.SqlClient;
 using System.Text;
 using System.IO;
+using BusinessLogicLayer;
 
 public partial class management_Closingrateiframe : System.Web.UI.Page
 {

@@ -13,9 +13,6 @@ using System.Data.SqlClient;
 using BusinessLogicLayer;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
-using DevExpress.Data;
-using DevExpress.Web.ASPxMenu;
-using DevExpress.Web.ASPxHiddenField;
 using DevExpress.Web.ASPxTabControl;
 using DevExpress.Web.ASPxClasses;
 

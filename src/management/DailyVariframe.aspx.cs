@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.IO;
+using BusinessLogicLayer;
 
 public partial class management_DailyVariframe : System.Web.UI.Page
 {

@@ -13,11 +13,8 @@ using System.IO;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
 using System.Data.Common;
-using DevExpress.Data;
 using BusinessLogicLayer;
-using EDocumentClassLibrary;
 using System.Net.Mail;
-using EDassets;
 using DevExpress.Web.ASPxGridView.Export;
 
 

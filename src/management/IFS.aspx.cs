@@ -11,12 +11,10 @@ using System.Data.Sql;
 using System.Data.SqlClient;
 using System.IO;
 using BusinessLogicLayer;
-using ClsDropDownlistNameSpace;
 using System.Linq;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
 using DevExpress.Web.ASPxGridView.Export;
-using DevExpress.Web.ASPxGridView.Export.Helper;
 using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxTabControl;
 

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
+using BusinessLogicLayer;
 
 public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
 {

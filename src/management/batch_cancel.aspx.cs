@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Collections;
 using CrystalDecisions.CrystalReports.Engine;
+using BusinessLogicLayer;
 
 public partial class management_batch_cancel : System.Web.UI.Page
 {

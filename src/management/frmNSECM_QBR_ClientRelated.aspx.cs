@@ -11,6 +11,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using DevExpress.Web.ASPxEditors;
+using BusinessLogicLayer;
 public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
     /// <summary>

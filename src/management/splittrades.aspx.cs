@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using DevExpress.Web.ASPxGridView;
+using BusinessLogicLayer;
 
 public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {

@@ -1,0 +1,9 @@
+public partial class LoginPage
+{
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    protected global::System.Web.UI.WebControls.TextBox txtUserId;
+    protected global::System.Web.UI.WebControls.TextBox txtPassword;
+    protected global::System.Web.UI.WebControls.DropDownList ddlSegment;
+    protected global::System.Web.UI.WebControls.Button btnLogin;
+    protected global::System.Web.UI.WebControls.Label lblMessage;
+}
