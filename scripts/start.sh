@@ -8,6 +8,7 @@ PG_PORT=55432 FCGI_PORT=9010 HTTP_PORT=8088
 mkdir -p "$RUN" "$RUN/SaveCSVsql/Reports" "$ROOT/src/Documents/SaveCSV" "$ROOT/src/Documents/ClientInfo" "$ROOT/src/ExportFiles/ServerDebugging"
 chmod 1777 "$RUN" "$RUN/SaveCSVsql" "$RUN/SaveCSVsql/Reports"
 PGBIN=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)
+"$ROOT/scripts/stop.sh"
 
 # PostgreSQL refuses to run as root: run it as the postgres user there.
 as_pg() { if [ "$(id -u)" = 0 ]; then su postgres -s /bin/sh -c "$*"; else sh -c "$*"; fi; }
