@@ -1,0 +1,184 @@
+// Stand-in for DevExpress's ASPx web controls (DevExpress.Web.ASPxTabControl): the page control with
+// tab pages, as this site's pages use it. Written from the pages' calls, not from DevExpress's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using DevExpress.Web.ASPxClasses;
+using Script = DevExpress.Web.ASPxClasses.ClientScript;
+
+namespace DevExpress.Web.ASPxTabControl
+{
+    public class TabControlEventArgs : EventArgs
+    {
+        public TabControlEventArgs(TabPage tab) { Tab = tab; }
+        public TabPage Tab { get; private set; }
+    }
+    public delegate void TabControlEventHandler(object source, TabControlEventArgs e);
+
+    internal class PageControlBuilder : ChildTagControlBuilder
+    {
+        protected override Type GetTagType(string tagName)
+        {
+            return string.Equals(tagName, "TabPages", StringComparison.OrdinalIgnoreCase) ? typeof(TabPageList) : null;
+        }
+    }
+
+    internal class TabPageBuilder : ChildTagControlBuilder
+    {
+        protected override Type GetTagType(string tagName)
+        {
+            return string.Equals(tagName, "ContentCollection", StringComparison.OrdinalIgnoreCase) ? typeof(ContentCollection) : null;
+        }
+    }
+
+    /// <summary>The &lt;TabPages&gt; tag: holds the TabPage controls.</summary>
+    public class TabPageList : Control { }
+
+    /// <summary>One tab. Its markup children (directly or in ContentCollection/ContentControl) are its content.</summary>
+    [ControlBuilder(typeof(TabPageBuilder))]
+    public class TabPage : Control
+    {
+        public string Name { get { return (string)ViewState["Name"] ?? ""; } set { ViewState["Name"] = value; } }
+        public string Text { get { return (string)ViewState["Text"] ?? Name; } set { ViewState["Text"] = value; } }
+        /// <summary>False: rendered, but hidden in the browser (Visible=false is not rendered at all).</summary>
+        public bool ClientVisible { get { return (bool?)ViewState["CV"] ?? true; } set { ViewState["CV"] = value; } }
+    }
+
+    public class TabPageCollection : IEnumerable
+    {
+        private readonly ASPxPageControl owner;
+        internal TabPageCollection(ASPxPageControl owner) { this.owner = owner; }
+        private List<TabPage> Pages
+        {
+            get
+            {
+                var l = new List<TabPage>();
+                foreach (Control c in owner.List.Controls) if (c is TabPage) l.Add((TabPage)c);
+                return l;
+            }
+        }
+        public int Count { get { return Pages.Count; } }
+        public TabPage this[int index] { get { return Pages[index]; } }
+        public int IndexOf(TabPage page) { return Pages.IndexOf(page); }
+        public void Add(TabPage page) { owner.List.Controls.Add(page); }
+        public TabPage FindByName(string name)
+        {
+            foreach (var p in Pages) if (p.Name == name) return p;
+            return null;
+        }
+        public IEnumerator GetEnumerator() { return Pages.GetEnumerator(); }
+    }
+
+    /// <summary>
+    /// Tabs rendered as links over the pages' contents; switching is done in the browser and the
+    /// active index posts back in a hidden field (ActiveTabChanged fires on the next postback, at once
+    /// when AutoPostBack is true).
+    /// </summary>
+    [ControlBuilder(typeof(PageControlBuilder))]
+    public class ASPxPageControl : WebControl, IPostBackDataHandler
+    {
+        private TabPageList list;
+        private static readonly object EventActiveTabChanged = new object();
+
+        public ASPxPageControl() : base(HtmlTextWriterTag.Div) { }
+
+        internal TabPageList List
+        {
+            get
+            {
+                if (list == null)
+                {
+                    foreach (Control c in Controls) if (c is TabPageList) { list = (TabPageList)c; break; }
+                    if (list == null) { list = new TabPageList(); Controls.Add(list); }
+                }
+                return list;
+            }
+        }
+
+        protected override void AddParsedSubObject(object obj)
+        {
+            if (obj is Control && !(obj is LiteralControl)) Controls.Add((Control)obj);
+        }
+
+        public TabPageCollection TabPages { get { return new TabPageCollection(this); } }
+        public int ActiveTabIndex { get { return (int?)ViewState["ATI"] ?? 0; } set { ViewState["ATI"] = value; } }
+        public TabPage ActiveTabPage
+        {
+            get { var t = TabPages; return ActiveTabIndex >= 0 && ActiveTabIndex < t.Count ? t[ActiveTabIndex] : null; }
+        }
+        public bool AutoPostBack { get { return (bool?)ViewState["APB"] ?? false; } set { ViewState["APB"] = value; } }
+        public string ClientInstanceName { get { return (string)ViewState["CIN"]; } set { ViewState["CIN"] = value; } }
+
+        public event TabControlEventHandler ActiveTabChanged
+        {
+            add { Events.AddHandler(EventActiveTabChanged, value); }
+            remove { Events.RemoveHandler(EventActiveTabChanged, value); }
+        }
+        protected virtual void OnActiveTabChanged(TabControlEventArgs e)
+        {
+            var h = (TabControlEventHandler)Events[EventActiveTabChanged];
+            if (h != null) h(this, e);
+        }
+
+        bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
+        {
+            int i;
+            if (!int.TryParse(postCollection[postDataKey], out i) || i == ActiveTabIndex) return false;
+            ActiveTabIndex = i;
+            return true;
+        }
+        void IPostBackDataHandler.RaisePostDataChangedEvent() { OnActiveTabChanged(new TabControlEventArgs(ActiveTabPage)); }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            Script.EnsurePostBack(this);
+        }
+
+        protected override void RenderContents(HtmlTextWriter w)
+        {
+            var pages = TabPages;
+            int active = ActiveTabIndex;
+            if (active < 0 || active >= pages.Count || !pages[active].Visible || !pages[active].ClientVisible)
+                for (int i = 0; i < pages.Count; i++)
+                    if (pages[i].Visible && pages[i].ClientVisible) { active = i; break; }
+            w.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_ATI\" value=\"" + active + "\" />");
+            w.Write("<div class=\"dxtcTabs\">");
+            for (int i = 0; i < pages.Count; i++)
+            {
+                TabPage p = pages[i];
+                if (!p.Visible) continue;
+                w.Write("<a href=\"#\" id=\"" + ClientID + "_T" + i + "\" data-tab-name=\"" + HttpUtility.HtmlAttributeEncode(p.Name) +
+                    "\" onclick=\"window[" + HttpUtility.HtmlAttributeEncode(Script.Literal(Script.Name(this, ClientInstanceName))) +
+                    "].SetActiveTabIndex(" + i + ");return false;\" style=\"padding:2px 8px;margin-right:2px;border:1px solid #999;" +
+                    (i == active ? "font-weight:bold;" : "") + (p.ClientVisible ? "" : "display:none;") + "\">" +
+                    HttpUtility.HtmlEncode(p.Text) + "</a>");
+            }
+            w.Write("</div>");
+            for (int i = 0; i < pages.Count; i++)
+            {
+                TabPage p = pages[i];
+                if (!p.Visible) continue;
+                w.Write("<div id=\"" + ClientID + "_C" + i + "\" class=\"dxtcPage\"" + (i == active ? "" : " style=\"display:none\"") + ">");
+                p.RenderControl(w);
+                w.Write("</div>");
+            }
+            string methods =
+                "GetActiveTabIndex:function(){return +document.getElementById(id+'_ATI').value;}," +
+                "SetActiveTabIndex:function(i){var t=document.getElementById(id+'_T'+i);if(!t)return;" +
+                "for(var k=0;k<" + pages.Count + ";k++){var c=document.getElementById(id+'_C'+k),h=document.getElementById(id+'_T'+k);" +
+                "if(c)c.style.display=k==i?'':'none';if(h)h.style.fontWeight=k==i?'bold':'';}" +
+                "document.getElementById(id+'_ATI').value=i;" + (AutoPostBack ? Script.PostBack(this, "''") + ";" : "") + "}," +
+                "GetTabByName:function(n){for(var k=0;k<" + pages.Count + ";k++){var h=document.getElementById(id+'_T'+k);" +
+                "if(h&&h.getAttribute('data-tab-name')==n)return this.GetTab(k);}return null;}," +
+                "GetTab:function(k){var h=document.getElementById(id+'_T'+k);return h?{index:k,name:h.getAttribute('data-tab-name')," +
+                "GetVisible:function(){return h.style.display!='none';},SetVisible:function(b){h.style.display=b?'':'none';" +
+                "var c=document.getElementById(id+'_C'+k);if(!b&&c)c.style.display='none';}}:null;}";
+            Script.Render(w, this, ClientInstanceName, methods, null, null);
+        }
+    }
+}
