@@ -19,14 +19,6 @@ namespace DevExpress.Web.ASPxTabControl
     }
     public delegate void TabControlEventHandler(object source, TabControlEventArgs e);
 
-    internal class PageControlBuilder : ChildTagControlBuilder
-    {
-        protected override Type GetTagType(string tagName)
-        {
-            return string.Equals(tagName, "TabPages", StringComparison.OrdinalIgnoreCase) ? typeof(TabPageList) : null;
-        }
-    }
-
     internal class TabPageBuilder : ChildTagControlBuilder
     {
         protected override Type GetTagType(string tagName)
@@ -34,9 +26,6 @@ namespace DevExpress.Web.ASPxTabControl
             return string.Equals(tagName, "ContentCollection", StringComparison.OrdinalIgnoreCase) ? typeof(ContentCollection) : null;
         }
     }
-
-    /// <summary>The &lt;TabPages&gt; tag: holds the TabPage controls.</summary>
-    public class TabPageList : Control { }
 
     /// <summary>One tab. Its markup children (directly or in ContentCollection/ContentControl) are its content.</summary>
     [ControlBuilder(typeof(TabPageBuilder))]
@@ -48,29 +37,22 @@ namespace DevExpress.Web.ASPxTabControl
         public bool ClientVisible { get { return (bool?)ViewState["CV"] ?? true; } set { ViewState["CV"] = value; } }
     }
 
-    public class TabPageCollection : IEnumerable
+    /// <summary>The &lt;TabPages&gt; collection; its pages are also the child controls of the page control.</summary>
+    public class TabPageCollection : CollectionBase
     {
         private readonly ASPxPageControl owner;
         internal TabPageCollection(ASPxPageControl owner) { this.owner = owner; }
-        private List<TabPage> Pages
-        {
-            get
-            {
-                var l = new List<TabPage>();
-                foreach (Control c in owner.List.Controls) if (c is TabPage) l.Add((TabPage)c);
-                return l;
-            }
-        }
-        public int Count { get { return Pages.Count; } }
-        public TabPage this[int index] { get { return Pages[index]; } }
-        public int IndexOf(TabPage page) { return Pages.IndexOf(page); }
-        public void Add(TabPage page) { owner.List.Controls.Add(page); }
+        public TabPage this[int index] { get { return (TabPage)List[index]; } }
+        public void Add(TabPage page) { List.Add(page); }
+        public int IndexOf(TabPage page) { return List.IndexOf(page); }
         public TabPage FindByName(string name)
         {
-            foreach (var p in Pages) if (p.Name == name) return p;
+            foreach (TabPage p in List) if (p.Name == name) return p;
             return null;
         }
-        public IEnumerator GetEnumerator() { return Pages.GetEnumerator(); }
+        protected override void OnInsertComplete(int index, object value) { owner.Controls.Add((TabPage)value); }
+        protected override void OnRemoveComplete(int index, object value) { owner.Controls.Remove((TabPage)value); }
+        protected override void OnClearComplete() { owner.Controls.Clear(); }
     }
 
     /// <summary>
@@ -78,33 +60,17 @@ namespace DevExpress.Web.ASPxTabControl
     /// active index posts back in a hidden field (ActiveTabChanged fires on the next postback, at once
     /// when AutoPostBack is true).
     /// </summary>
-    [ControlBuilder(typeof(PageControlBuilder))]
+    [ParseChildren(true)]
+    [PersistChildren(false)]
     public class ASPxPageControl : WebControl, IPostBackDataHandler
     {
-        private TabPageList list;
+        private readonly TabPageCollection tabPages;
         private static readonly object EventActiveTabChanged = new object();
 
-        public ASPxPageControl() : base(HtmlTextWriterTag.Div) { }
+        public ASPxPageControl() : base(HtmlTextWriterTag.Div) { tabPages = new TabPageCollection(this); }
 
-        internal TabPageList List
-        {
-            get
-            {
-                if (list == null)
-                {
-                    foreach (Control c in Controls) if (c is TabPageList) { list = (TabPageList)c; break; }
-                    if (list == null) { list = new TabPageList(); Controls.Add(list); }
-                }
-                return list;
-            }
-        }
-
-        protected override void AddParsedSubObject(object obj)
-        {
-            if (obj is Control && !(obj is LiteralControl)) Controls.Add((Control)obj);
-        }
-
-        public TabPageCollection TabPages { get { return new TabPageCollection(this); } }
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public TabPageCollection TabPages { get { return tabPages; } }
         public int ActiveTabIndex { get { return (int?)ViewState["ATI"] ?? 0; } set { ViewState["ATI"] = value; } }
         public TabPage ActiveTabPage
         {
