@@ -243,6 +243,7 @@ public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.
     }
     protected void cmbcalback_Callback(object source, DevExpress.Web.ASPxClasses.CallbackEventArgsBase e)
     {
+        Session["KeyVal"] = e.Parameter;
         oDBEngine.SetFieldValue("trans_CustomerTrades", "CustomerTrades_IsLocked=null", "CustomerTrades_CompanyID='" + Session["LastCompany"].ToString().Replace("'", "''") + "' and CustomerTrades_ExchangeSegment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and customertrades_id='" + Session["KeyVal"].ToString().Replace("'", "''") + "' ");
     }
 }
