@@ -373,11 +373,11 @@ namespace DevExpress.Web.ASPxGridView
             var cols = VisibleColumns();
             int n = Math.Max(cols.Count, 1);
             w.Write("<table id=\"" + ClientID + "_DXMainTable\" class=\"dxgvTable\" border=\"1\" cellspacing=\"0\" cellpadding=\"3\" style=\"border-collapse:collapse\">");
-            w.Write("<tr class=\"dxgvHeader\">");
+            if (cols.Count > 0) w.Write("<tr class=\"dxgvHeader\">");
             foreach (var c in cols)
                 w.Write("<th" + (c.Width.IsEmpty ? "" : " style=\"width:" + c.Width + "\"") + ">" + HttpUtility.HtmlEncode(c.Caption ?? "") + "</th>");
-            w.Write("</tr>");
-            if (settings.ShowFilterRow)
+            if (cols.Count > 0) w.Write("</tr>");
+            if (settings.ShowFilterRow && cols.Count > 0)
             {
                 w.Write("<tr class=\"dxgvFilterRow\">");
                 for (int i = 0; i < cols.Count; i++)
