@@ -1,0 +1,492 @@
+// Stand-in for Microsoft SQL Server (not the real thing).
+//
+// It listens on 127.0.0.1 (port from settings.json), speaks enough TDS 7.x for the managed
+// System.Data.SqlClient of Mono, and hands all the work to PostgreSQL through Npgsql. The database is
+// the Initial Catalog named at login; any user and password are accepted. It holds no logic of the
+// project: the tables, procedures (PostgreSQL functions) and data are the project's own, in db/.
+//
+// Run: dotnet stubs/SqlServer/bin/SqlServerStandIn.dll [path/to/settings.json]
+//   (without an argument it reads settings.json from its own source folder).
+//
+// Conventions for the project's PostgreSQL functions that stand for stored procedures:
+//  (1) A function returning `setof refcursor` (or one refcursor) yields one result set per cursor, in
+//      order: it runs in a transaction, each cursor is read with FETCH ALL, then the transaction is
+//      committed. Any other function's result rows are one result set; a function returning void
+//      yields no result set.
+//  (2) A function whose single result column is named `rows_affected` sends no result set: its value
+//      is the changed-row count that the client's ExecuteNonQuery returns. For plain SQL statements
+//      the count is Npgsql's RecordsAffected.
+//
+// Stored procedure calls (RPC by name; brackets and a schema prefix such as `dbo.` dropped) run the
+// PostgreSQL function of that name in named notation, fn(a => $1, b => $2): parameter names lose
+// their '@' and match the function's argument names case-insensitively; parameters the function does
+// not have are dropped; arguments the caller leaves out take the function's defaults.
+// Every parameter value is bound as text of type "unknown" (Npgsql's NpgsqlDbType.Unknown), so
+// PostgreSQL infers its type from where it is used: bit => '1'/'0', DateTime => 'yyyy-MM-dd
+// HH:mm:ss.fff', numbers in invariant culture, binary => '\x..' hex.
+//
+// tsql.sql (ISNULL, GETDATE, STUFF, LEN, CHARINDEX, text + text) is loaded by the start script after
+// the schema; this program also runs it itself the first time it opens a database where stuff() does
+// not exist yet. The small T-SQL text rewrite is in TSql.cs.
+using System.Net;
+using System.Net.Sockets;
+using System.Numerics;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.Json;
+using Npgsql;
+using NpgsqlTypes;
+
+namespace SqlServerStandIn;
+
+static class Program
+{
+    public static string PgConn;
+    public static string TsqlFile;
+    static readonly HashSet<string> checkedDbs = new();
+
+    static string SourceDir([CallerFilePath] string p = "") => Path.GetDirectoryName(p);
+
+    static void Main(string[] args)
+    {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        string settings = args.Length > 0 ? args[0] : Path.Combine(SourceDir(), "settings.json");
+        if (!File.Exists(settings)) settings = Path.Combine(AppContext.BaseDirectory, "..", "settings.json");
+        var js = JsonDocument.Parse(File.ReadAllText(settings)).RootElement;
+        int port = js.GetProperty("Port").GetInt32();
+        PgConn = js.GetProperty("Postgres").GetString();
+        TsqlFile = new[] { Path.Combine(Path.GetDirectoryName(Path.GetFullPath(settings)), "tsql.sql"), Path.Combine(SourceDir(), "tsql.sql") }
+            .FirstOrDefault(File.Exists);
+        var listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}, PostgreSQL: {PgConn}");
+        while (true)
+        {
+            var c = listener.AcceptTcpClient();
+            c.NoDelay = true;
+            new Thread(new Session(c).Run) { IsBackground = true }.Start();
+        }
+    }
+
+    // Runs tsql.sql once per database and process when its functions are missing.
+    public static void EnsureTsql(NpgsqlConnection pg, string db)
+    {
+        lock (checkedDbs)
+        {
+            if (!checkedDbs.Add(db) || TsqlFile == null) return;
+            using var q = new NpgsqlCommand("select count(*) from pg_proc where proname = 'stuff'", pg);
+            if ((long)q.ExecuteScalar() > 0) return;
+            using var cmd = new NpgsqlCommand(File.ReadAllText(TsqlFile), pg);
+            cmd.ExecuteNonQuery();
+        }
+    }
+}
+
+sealed class Session(TcpClient tcp)
+{
+    PacketStream ps;
+    NpgsqlConnection pg;
+    static readonly Encoding Ansi = Encoding.GetEncoding(1252);
+
+    public void Run()
+    {
+        try
+        {
+            ps = new PacketStream(tcp.GetStream());
+            while (true)
+            {
+                var (type, status, data) = ps.Read();
+                // status 0x08/0x10 (reset connection) from a pooled connection: nothing to reset here.
+                switch (type)
+                {
+                    case Pkt.PreLogin: PreLogin(); break;
+                    case Pkt.Login7: if (!Login(data)) return; break;
+                    case Pkt.SqlBatch: Send(Batch(data)); break;
+                    case Pkt.Rpc: Send(Rpc(data)); break;
+                    default: // attention, transaction manager and anything else: a bare DONE
+                        var o = new Out();
+                        o.Done(Out.TokDone, type == Pkt.Attention ? Out.Attn : (ushort)0, 0, 0);
+                        Send(o); break;
+                }
+            }
+        }
+        catch (EndOfStreamException) { }
+        catch (IOException) { }
+        catch (Exception e) { Console.Error.WriteLine("session: " + e); }
+        finally { pg?.Dispose(); tcp.Dispose(); }
+    }
+
+    void Send(Out o) => ps.Write(Pkt.Reply, o.ToArray());
+
+    void PreLogin()
+    {
+        // options VERSION, ENCRYPTION (2 = ENCRYPT_NOT_SUP), INSTOPT, MARS; then their data
+        byte[] ids = { 0, 1, 2, 4 }, lens = { 6, 1, 1, 1 };
+        var b = new List<byte>();
+        int off = ids.Length * 5 + 1;
+        for (int i = 0; i < ids.Length; i++) { b.Add(ids[i]); b.Add((byte)(off >> 8)); b.Add((byte)off); b.Add(0); b.Add(lens[i]); off += lens[i]; }
+        b.Add(0xFF);
+        b.AddRange(new byte[] { 11, 0, 0x0C, 0x38, 0, 0 }); // version 11.0.3128
+        b.Add(2); b.Add(0); b.Add(0);
+        ps.Write(Pkt.Reply, b.ToArray());
+    }
+
+    bool Login(byte[] d)
+    {
+        uint ver = BitConverter.ToUInt32(d, 4);
+        int packet = BitConverter.ToInt32(d, 8);
+        string Field(int at) => Encoding.Unicode.GetString(d, BitConverter.ToUInt16(d, at), BitConverter.ToUInt16(d, at + 2) * 2);
+        string db = Field(68);
+        if (db == "") db = "postgres";
+        if (ver is not (0x74000004 or 0x730B0003 or 0x730A0003 or 0x72090002 or 0x71000001)) ver = 0x74000004;
+        var o = new Out();
+        try
+        {
+            pg = new NpgsqlConnection(Program.PgConn + ";Database=" + db);
+            pg.Open();
+            Program.EnsureTsql(pg, db);
+        }
+        catch (Exception e)
+        {
+            o.Message(0xAA, 4060, 11, $"Cannot open database \"{db}\" requested by the login. {e.Message}");
+            o.Done(Out.TokDone, Out.Error, 0, 0);
+            Send(o);
+            return false;
+        }
+        if (packet < 512 || packet > 32767) packet = 4096;
+        o.EnvChange(1, db, "master");
+        o.EnvCollation();
+        o.EnvChange(2, "us_english", "");
+        o.LoginAck(ver);
+        o.EnvChange(4, packet.ToString(), "4096");
+        o.Done(Out.TokDone, 0, 0, 0);
+        Send(o);
+        ps.PacketSize = packet;
+        return true;
+    }
+
+    // ---- SQL batch ----
+
+    Out Batch(byte[] data)
+    {
+        var r = new In(data);
+        r.SkipAllHeaders();
+        string text = Encoding.Unicode.GetString(data, r.Pos, data.Length - r.Pos);
+        var o = new Out();
+        ExecText(o, text, null, Out.TokDone);
+        if (o.LastDoneStatusPos < 0) o.Done(Out.TokDone, 0, 0, 0); else o.ClearMoreOnLastDone();
+        return o;
+    }
+
+    // Runs each statement of a batch; stops at the first error. Returns false on error.
+    bool ExecText(Out o, string text, Dictionary<string, object> prm, byte doneTok)
+    {
+        foreach (var stmt in TSql.Split(text))
+        {
+            if (TSql.IsSet(stmt)) { o.Done(doneTok, Out.More, 0xC0, 0); continue; }
+            string sql = null;
+            try
+            {
+                var used = new List<string>();
+                sql = TSql.Params(TSql.Rewrite(stmt), used);
+                using var cmd = new NpgsqlCommand(sql, pg) { CommandTimeout = 0 };
+                foreach (var n in used) cmd.Parameters.Add(Param(prm != null && prm.TryGetValue(n, out var v) ? v : null));
+                ushort kind = TSql.CommandOf(stmt);
+                bool sent = false;
+                int affected;
+                using (var rd = cmd.ExecuteReader())
+                {
+                    do { if (rd.FieldCount > 0) { SendRows(o, rd, doneTok); sent = true; } } while (rd.NextResult());
+                    rd.Close();
+                    affected = rd.RecordsAffected;
+                }
+                if (kind != Out.CmdSelect && affected >= 0) o.Done(doneTok, Out.More | Out.Count, kind, affected);
+                else if (!sent) o.Done(doneTok, Out.More, kind, 0);
+            }
+            catch (Exception e) { Fail(o, e, doneTok, sql); return false; }
+        }
+        return true;
+    }
+
+    void Fail(Out o, Exception e, byte doneTok, string sql)
+    {
+        string msg = e is PostgresException pe ? pe.MessageText : e.Message;
+        Console.Error.WriteLine($"error: {msg}" + (sql != null ? $"\n  in: {sql}" : ""));
+        try { if (pg.State == System.Data.ConnectionState.Open) new NpgsqlCommand("rollback", pg).ExecuteNonQuery(); } catch { }
+        o.Message(0xAA, e is ProcNotFound ? 2812 : 50000, 16, msg);
+        o.Done(doneTok, (ushort)(Out.Error | (doneTok == Out.TokDone ? 0 : Out.More)), 0, 0);
+    }
+
+    sealed class ProcNotFound(string m) : Exception(m);
+
+    static NpgsqlParameter Param(object v) => new() { NpgsqlDbType = NpgsqlDbType.Unknown, Value = v == null ? DBNull.Value : Text(v) };
+
+    static string Text(object v) => v switch
+    {
+        string s => s,
+        bool b => b ? "1" : "0",
+        DateTime dt => dt.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture),
+        DateTimeOffset dto => dto.ToString("yyyy-MM-dd HH:mm:ss.fffzzz", System.Globalization.CultureInfo.InvariantCulture),
+        double d => d.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
+        float f => f.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
+        byte[] bytes => "\\x" + Convert.ToHexString(bytes),
+        IFormattable f => f.ToString(null, System.Globalization.CultureInfo.InvariantCulture),
+        _ => v.ToString(),
+    };
+
+    // ---- result sets ----
+
+    static void SendRows(Out o, NpgsqlDataReader rd, byte doneTok)
+    {
+        int n = rd.FieldCount;
+        var names = new string[n];
+        var kinds = new Col[n];
+        var scales = new int[n];
+        for (int i = 0; i < n; i++)
+        {
+            names[i] = rd.GetName(i);
+            var t = rd.GetFieldType(i);
+            kinds[i] = t == typeof(int) || t == typeof(short) || t == typeof(byte) ? Col.Int
+                : t == typeof(long) || t == typeof(uint) ? Col.BigInt
+                : t == typeof(decimal) ? Col.Decimal
+                : t == typeof(double) || t == typeof(float) ? Col.Float
+                : t == typeof(bool) ? Col.Bit
+                : t == typeof(DateTime) || t == typeof(DateOnly) || t == typeof(DateTimeOffset) ? Col.DateTime
+                : t == typeof(byte[]) ? Col.VarBinaryMax
+                : Col.NVarChar;
+        }
+        var rows = new List<object[]>();
+        while (rd.Read())
+        {
+            var row = new object[n];
+            for (int i = 0; i < n; i++)
+            {
+                if (rd.IsDBNull(i)) continue;
+                object v;
+                try { v = rd.GetValue(i); } catch { v = rd.GetFieldValue<string>(i); }
+                switch (kinds[i])
+                {
+                    case Col.NVarChar:
+                        var s = v as string ?? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
+                        if (s.Length > 4000) kinds[i] = Col.NVarCharMax;
+                        v = s; break;
+                    case Col.DateTime:
+                        v = v switch { DateOnly d => d.ToDateTime(TimeOnly.MinValue), DateTimeOffset x => x.LocalDateTime, _ => v };
+                        break;
+                    case Col.Decimal:
+                        scales[i] = Math.Max(scales[i], Math.Min(38, (decimal.GetBits((decimal)v)[3] >> 16) & 0xFF));
+                        break;
+                }
+                row[i] = v;
+            }
+            rows.Add(row);
+        }
+        o.ResultSet(names, kinds, scales, rows);
+        o.Done(doneTok, Out.More | Out.Count, Out.CmdSelect, rows.Count);
+    }
+
+    // ---- RPC: sp_executesql and stored procedures ----
+
+    Out Rpc(byte[] data)
+    {
+        var r = new In(data);
+        r.SkipAllHeaders();
+        ushort nl = r.U16();
+        string name = nl == 0xFFFF ? (r.U16() == 10 ? "sp_executesql" : "#proc") : r.Ucs2(nl);
+        r.U16(); // option flags
+        var prms = new List<(string name, object value)>();
+        while (!r.End && data[r.Pos] != 0x80 && data[r.Pos] != 0xFF)
+        {
+            string pn = r.BVarChar();
+            r.U8(); // status (output flag): ignored
+            prms.Add((pn.TrimStart('@'), ReadValue(r)));
+        }
+        var o = new Out();
+        bool ok;
+        if (string.Equals(name, "sp_executesql", StringComparison.OrdinalIgnoreCase))
+        {
+            var named = new Dictionary<string, object>();
+            for (int i = 2; i < prms.Count; i++) named[prms[i].name.ToLowerInvariant()] = prms[i].value;
+            ok = ExecText(o, prms.Count > 0 ? prms[0].value as string ?? "" : "", named, Out.TokDoneInProc);
+        }
+        else
+        {
+            try { CallProc(o, name, prms); ok = true; }
+            catch (Exception e) { Fail(o, e, Out.TokDoneInProc, null); ok = false; }
+        }
+        o.ReturnStatus(ok ? 0 : -6);
+        o.Done(Out.TokDoneProc, ok ? (ushort)0 : Out.Error, 0, 0);
+        return o;
+    }
+
+    void CallProc(Out o, string name, List<(string name, object value)> prms)
+    {
+        name = name.Replace("[", "").Replace("]", "").Trim();
+        if (name.Contains('.')) name = name[(name.LastIndexOf('.') + 1)..];
+        string proname; string[] argNames, modes; int nargs; uint ret;
+        using (var q = new NpgsqlCommand("select proname, proargnames, proargmodes::text[], pronargs, prorettype::int8 from pg_proc " +
+                   "where lower(proname) = lower($1) and pg_function_is_visible(oid) and prokind = 'f' order by pronargs desc limit 1", pg))
+        {
+            q.Parameters.Add(new NpgsqlParameter { Value = name });
+            using var rd = q.ExecuteReader();
+            if (!rd.Read()) throw new ProcNotFound($"Could not find stored procedure '{name}'.");
+            proname = rd.GetString(0);
+            argNames = rd.IsDBNull(1) ? Array.Empty<string>() : rd.GetFieldValue<string[]>(1);
+            modes = rd.IsDBNull(2) ? null : rd.GetFieldValue<string[]>(2);
+            nargs = rd.GetInt16(3);
+            ret = (uint)rd.GetInt64(4);
+        }
+        var inputs = new List<string>();
+        for (int i = 0; i < argNames.Length; i++)
+            if (modes == null ? i < nargs : modes[i] is "i" or "b" or "v") inputs.Add(argNames[i]);
+        var parts = new List<string>();
+        var cmd = new NpgsqlCommand { Connection = pg, CommandTimeout = 0 };
+        foreach (var (pn, v) in prms)
+        {
+            var arg = inputs.FirstOrDefault(a => string.Equals(a, pn, StringComparison.OrdinalIgnoreCase));
+            if (arg == null || parts.Any(p => p.StartsWith("\"" + arg + "\" =>"))) continue;
+            cmd.Parameters.Add(Param(v));
+            parts.Add($"\"{arg.Replace("\"", "\"\"")}\" => ${cmd.Parameters.Count}");
+        }
+        string call = $"\"{proname.Replace("\"", "\"\"")}\"({string.Join(", ", parts)})";
+        const uint Void = 2278, RefCursor = 1790;
+        using (cmd)
+        {
+            if (ret == Void)
+            {
+                cmd.CommandText = "select " + call;
+                cmd.ExecuteNonQuery();
+            }
+            else if (ret == RefCursor)
+            {
+                using var tx = pg.BeginTransaction();
+                cmd.CommandText = "select * from " + call;
+                var cursors = new List<string>();
+                using (var rd = cmd.ExecuteReader()) while (rd.Read()) if (!rd.IsDBNull(0)) cursors.Add(rd.GetString(0));
+                foreach (var c in cursors)
+                {
+                    using var f = new NpgsqlCommand($"fetch all from \"{c.Replace("\"", "\"\"")}\"", pg, tx) { CommandTimeout = 0 };
+                    using var rd = f.ExecuteReader();
+                    SendRows(o, rd, Out.TokDoneInProc);
+                }
+                tx.Commit();
+            }
+            else
+            {
+                cmd.CommandText = "select * from " + call;
+                using var rd = cmd.ExecuteReader();
+                if (rd.FieldCount == 1 && rd.GetName(0) == "rows_affected")
+                {
+                    long n = rd.Read() && !rd.IsDBNull(0) ? Convert.ToInt64(rd.GetValue(0)) : 0;
+                    o.Done(Out.TokDoneInProc, Out.More | Out.Count, Out.CmdUpdate, n);
+                }
+                else SendRows(o, rd, Out.TokDoneInProc);
+            }
+        }
+    }
+
+    static object ReadValue(In r)
+    {
+        byte t = r.U8();
+        switch (t)
+        {
+            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24: // INTN BITN FLTN MONEYN DATETIMN GUID
+            {
+                r.U8();
+                int n = r.U8();
+                return n == 0 ? null : Fixed(t, r.Bytes(n));
+            }
+            case 0x30: return r.U8();
+            case 0x34: return (short)r.U16();
+            case 0x38: return r.I32();
+            case 0x7F: return (long)r.U64();
+            case 0x32: return Fixed(0x68, r.Bytes(1));
+            case 0x3B: return Fixed(0x6D, r.Bytes(4));
+            case 0x3E: return Fixed(0x6D, r.Bytes(8));
+            case 0x3D: return Fixed(0x6F, r.Bytes(8));
+            case 0x3A: return Fixed(0x6F, r.Bytes(4));
+            case 0x3C: return Fixed(0x6E, r.Bytes(8));
+            case 0x7A: return Fixed(0x6E, r.Bytes(4));
+            case 0x6A: case 0x6C: // DECIMALN NUMERICN
+            {
+                r.U8(); r.U8();
+                int scale = r.U8(), n = r.U8();
+                if (n == 0) return null;
+                bool pos = r.U8() == 1;
+                var mag = new BigInteger(r.Bytes(n - 1), isUnsigned: true);
+                var s = BigInteger.Abs(mag).ToString().PadLeft(scale + 1, '0');
+                if (scale > 0) s = s[..^scale] + "." + s[^scale..];
+                return decimal.TryParse((pos ? "" : "-") + s, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : (pos ? "" : "-") + s;
+            }
+            case 0x28: // DATEN
+            {
+                int n = r.U8();
+                if (n == 0) return null;
+                var b = r.Bytes(3);
+                return new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16);
+            }
+            case 0x29: case 0x2A: case 0x2B: // TIMEN DATETIME2N DATETIMEOFFSETN
+            {
+                int scale = r.U8(), n = r.U8();
+                if (n == 0) return null;
+                var b = r.Bytes(n);
+                int tl = n - (t == 0x2A ? 3 : t == 0x2B ? 5 : 0);
+                long units = 0;
+                for (int i = tl - 1; i >= 0; i--) units = units << 8 | b[i];
+                var time = TimeSpan.FromTicks(units * (long)Math.Pow(10, 7 - scale));
+                if (t == 0x29) return time.ToString();
+                var dt = new DateTime(1, 1, 1).AddDays(b[tl] | b[tl + 1] << 8 | b[tl + 2] << 16) + time;
+                if (t == 0x2B) dt = dt.AddMinutes((short)(b[tl + 3] | b[tl + 4] << 8));
+                return dt;
+            }
+            case 0xE7: case 0xA7: case 0xAF: case 0xEF: // NVARCHAR VARCHAR CHAR NCHAR
+            {
+                ushort max = r.U16();
+                r.Bytes(5);
+                byte[] b;
+                if (max == 0xFFFF) b = r.Plp();
+                else { ushort n = r.U16(); b = n == 0xFFFF ? null : r.Bytes(n); }
+                return b == null ? null : (t is 0xE7 or 0xEF ? Encoding.Unicode.GetString(b) : Ansi.GetString(b));
+            }
+            case 0xA5: case 0xAD: // VARBINARY BINARY
+            {
+                ushort max = r.U16();
+                if (max == 0xFFFF) return r.Plp();
+                ushort n = r.U16();
+                return n == 0xFFFF ? null : r.Bytes(n);
+            }
+            case 0x23: case 0x63: case 0x22: // TEXT NTEXT IMAGE
+            {
+                r.I32();
+                if (t != 0x22) r.Bytes(5);
+                int n = r.I32();
+                if (n < 0) return null;
+                var b = r.Bytes(n);
+                return t == 0x22 ? b : t == 0x63 ? Encoding.Unicode.GetString(b) : Ansi.GetString(b);
+            }
+            case 0xF1: // XML
+            {
+                if (r.U8() == 1) { r.BVarChar(); r.BVarChar(); r.UsVarChar(); }
+                var b = r.Plp();
+                return b == null ? null : Encoding.Unicode.GetString(b).TrimStart('\uFEFF');
+            }
+            default: throw new NotSupportedException($"TDS parameter type 0x{t:X2} is not supported by the stand-in");
+        }
+    }
+
+    static object Fixed(byte t, byte[] b)
+    {
+        switch (t)
+        {
+            case 0x26: return b.Length switch { 1 => (object)b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) };
+            case 0x68: return b[0] != 0;
+            case 0x6D: return b.Length == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
+            case 0x6E: return b.Length == 4 ? BitConverter.ToInt32(b) / 10000m : ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m;
+            case 0x24: return new Guid(b);
+            default: // DATETIMN
+                var d0 = new DateTime(1900, 1, 1);
+                if (b.Length == 4) return d0.AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2));
+                return d0.AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) * 10 / 3.0));
+        }
+    }
+}
