@@ -24,6 +24,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <p>Account <asp:TextBox ID="txtAccountNo" runat="server" />
             <asp:Button ID="btnSave" runat="server" Text="Show" OnClick="btnSave_Click" /></p>
         <p>Client <asp:TextBox ID="txtClient" runat="server" />

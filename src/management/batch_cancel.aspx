@@ -18,6 +18,7 @@
 </head>
 <body>
     <form id="form1" runat="server" enctype="multipart/form-data">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <p>Upload date (dd-MM-yyyy) <asp:TextBox ID="dtexec" runat="server" />
             <asp:Button ID="Button1" runat="server" Text="Show" OnClick="Button1_Click" /></p>
         <asp:GridView ID="gridSummary" runat="server" AutoGenerateColumns="false" OnRowCommand="gridSummary_RowCommand">
