@@ -44,7 +44,7 @@ namespace BackOffice.Tests
             {
                 var site = await Site.SignIn();
                 await site.Get(Page);
-                Assert.Matches("id=\"HdnBranch\" value=\"11,14\"", site.Html);
+                Assert.Contains("name=\"HdnBranch\" value=\"11,14\"", site.Html);
                 Assert.Contains("NSE-CM,BSE-CM", site.Html);
 
                 await Show(site, 1, "01-01-2026", "31-03-2026");
@@ -67,6 +67,7 @@ namespace BackOffice.Tests
                 string[] extensions = { "pdf", "xls", "rtf", "csv" };
                 for (int i = 0; i < 4; i++)
                 {
+                    await site.Get(Page);
                     await Show(site, 1, "01-01-2026", "31-03-2026");
                     await site.Post(new() { ["cmbExport"] = i.ToString() });
                     Assert.Contains("." + extensions[i], site.Response.Content.Headers.ContentDisposition.FileName);
