@@ -36,7 +36,7 @@ namespace BackOffice.Tests
             int days = Convert.ToInt32(Db.Scalar("select current_date - date '2026-02-10'"));
             Assert.Contains("This Account is Dormant for " + days + " Days", site.Html);
 
-            await site.PostBack("DetailsGrid", "CB|Cancel", new() { ["txtAccountNo"] = "00000091" });
+            await site.PostBack("DetailsGrid", "CB|Cancel");
             await site.PostBack("DetailsGrid", "CB|Add", Request("00000091", "T901"));
             Assert.Equal(1, Rows(site.Html));
             await site.PostBack("DetailsGrid", "CB|Save");
@@ -52,7 +52,8 @@ namespace BackOffice.Tests
         {
             var site = await Site.SignIn("CDSL");
             await site.Get("management/Cdsl_Demat_Transfer.aspx");
-            await site.PostBack("DetailsGrid", "CB|Cancel", new() { ["txtAccountNo"] = "00000002" });
+            await site.Post(new() { ["txtAccountNo"] = "00000002", ["btnSave"] = "Show" });
+            await site.PostBack("DetailsGrid", "CB|Cancel");
             await site.PostBack("DetailsGrid", "CB|Add", Request("00000002", "T902"));
             await site.PostBack("DetailsGrid", "CB|Add", Request("00000002", "T903"));
             Assert.Equal(2, Rows(site.Html));
@@ -64,10 +65,8 @@ namespace BackOffice.Tests
 
             await site.PostBack("DetailsGrid", "CB|Cancel");
             Assert.Equal(0, Rows(site.Html));
-            await site.Get("management/Cdsl_Demat_Transfer.aspx");
-            await site.PostBack("DetailsGrid", "CB|Add", Request("00000002", "T904"));
-            Assert.Equal(1, Rows(site.Html));   // the dropped requests do not come back
-            await site.PostBack("DetailsGrid", "CB|Cancel");
+            await site.Post(new() { ["btnSave"] = "Show" });
+            Assert.Equal(0, Rows(site.Html));   // Show lists the entered requests: none are left
         }
     }
 }

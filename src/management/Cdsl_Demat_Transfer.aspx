@@ -15,7 +15,8 @@
         function GridAction(action) { DetailsGrid.PerformCallback(action); }
         function CheckTargetDP(dpid) { CallServer1(dpid + '~' + document.getElementById('ddltran').value, ''); }
         function ReceiveSvrData(result, context) {
-            if (result == 'NoClients') alert('No clients for this DP id');
+            var text = 'No clients for this DP id';
+            if (result == 'NoClients') alert(text);
         }
         window.onload = function () {
             if (window.DetailsGrid && DetailsGrid.cpsavemsg) alert(DetailsGrid.cpsavemsg);

@@ -520,7 +520,7 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
         {
             LockinCode = "";
             LockinRemark = "";
-            LockinExpiry = null;
+            LockinExpiry = "";
         }
 
         if (System.IO.File.Exists(Server.MapPath(mainpath)))
