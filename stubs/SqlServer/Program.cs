@@ -101,9 +101,9 @@ sealed class Session(TcpClient tcp)
                 {
                     case Pkt.PreLogin: PreLogin(); break;
                     case Pkt.Login7: if (!Login(data)) return; break;
-                    case Pkt.SqlBatch: Send(Batch(data)); break;
-                    case Pkt.Rpc: Send(Rpc(data)); break;
-                    default: // attention, transaction manager and anything else: a bare DONE
+                    case Pkt.SqlBatch: Execute(() => Batch(data)); break;
+                    case Pkt.Rpc: Execute(() => Rpc(data)); break;
+                    default: // attention (arriving between requests), transaction manager, anything else: a bare DONE
                         var o = new Out();
                         o.Done(Out.TokDone, type == Pkt.Attention ? Out.Attn : (ushort)0, 0, 0);
                         Send(o); break;
@@ -117,6 +117,28 @@ sealed class Session(TcpClient tcp)
     }
 
     void Send(Out o) => ps.Write(Pkt.Reply, o.ToArray());
+
+    volatile NpgsqlCommand current; // the PostgreSQL command now running, for an attention to cancel
+
+    // Runs a request while watching the socket: an attention (cancel) packet that arrives meanwhile
+    // cancels the PostgreSQL command; the reply is then only a DONE with the attention bit.
+    void Execute(Func<Out> work)
+    {
+        var task = Task.Run(work);
+        while (!task.Wait(20))
+        {
+            if (!tcp.GetStream().DataAvailable) continue;
+            var (type, _, _) = ps.Read();
+            if (type != Pkt.Attention) continue;
+            try { current?.Cancel(); } catch { }
+            try { task.Wait(); } catch { }
+            var o = new Out();
+            o.Done(Out.TokDone, Out.Attn, 0, 0);
+            Send(o);
+            return;
+        }
+        Send(task.Result);
+    }
 
     void PreLogin()
     {
@@ -181,9 +203,10 @@ sealed class Session(TcpClient tcp)
     // Runs each statement of a batch; stops at the first error. Returns false on error.
     bool ExecText(Out o, string text, Dictionary<string, object> prm, byte doneTok)
     {
-        foreach (var stmt in TSql.Split(text))
+        foreach (var part in TSql.Split(text))
         {
-            if (TSql.IsSet(stmt)) { o.Done(doneTok, Out.More, 0xC0, 0); continue; }
+            var stmt = TSql.SkipSetLines(part);
+            if (stmt.Trim().Length == 0) { o.Done(doneTok, Out.More, 0xC0, 0); continue; } // SET ...: ignored
             string sql = null;
             try
             {
@@ -191,6 +214,7 @@ sealed class Session(TcpClient tcp)
                 sql = TSql.Params(TSql.Rewrite(stmt), used);
                 using var cmd = new NpgsqlCommand(sql, pg) { CommandTimeout = 0 };
                 foreach (var n in used) cmd.Parameters.Add(Param(prm != null && prm.TryGetValue(n, out var v) ? v : null));
+                current = cmd;
                 ushort kind = TSql.CommandOf(stmt);
                 bool sent = false;
                 int affected;
@@ -242,9 +266,10 @@ sealed class Session(TcpClient tcp)
         var names = new string[n];
         var kinds = new Col[n];
         var scales = new int[n];
+        var intDigits = new int[n]; // decimal: digits before the point, so that the scale sent keeps values within 28 digits
         for (int i = 0; i < n; i++)
         {
-            names[i] = rd.GetName(i);
+            names[i] = rd.GetName(i) == "?column?" ? "" : rd.GetName(i); // unnamed, as SQL Server sends it
             var t = rd.GetFieldType(i);
             kinds[i] = t == typeof(int) || t == typeof(short) || t == typeof(byte) ? Col.Int
                 : t == typeof(long) || t == typeof(uint) ? Col.BigInt
@@ -274,13 +299,15 @@ sealed class Session(TcpClient tcp)
                         v = v switch { DateOnly d => d.ToDateTime(TimeOnly.MinValue), DateTimeOffset x => x.LocalDateTime, _ => v };
                         break;
                     case Col.Decimal:
-                        scales[i] = Math.Max(scales[i], Math.Min(38, (decimal.GetBits((decimal)v)[3] >> 16) & 0xFF));
+                        scales[i] = Math.Max(scales[i], (decimal.GetBits((decimal)v)[3] >> 16) & 0xFF);
+                        intDigits[i] = Math.Max(intDigits[i], Math.Truncate(Math.Abs((decimal)v)).ToString(System.Globalization.CultureInfo.InvariantCulture).TrimStart('0').Length);
                         break;
                 }
                 row[i] = v;
             }
             rows.Add(row);
         }
+        for (int i = 0; i < n; i++) scales[i] = Math.Max(0, Math.Min(scales[i], 28 - intDigits[i]));
         o.ResultSet(names, kinds, scales, rows);
         o.Done(doneTok, Out.More | Out.Count, Out.CmdSelect, rows.Count);
     }
@@ -341,6 +368,7 @@ sealed class Session(TcpClient tcp)
             if (modes == null ? i < nargs : modes[i] is "i" or "b" or "v") inputs.Add(argNames[i]);
         var parts = new List<string>();
         var cmd = new NpgsqlCommand { Connection = pg, CommandTimeout = 0 };
+        current = cmd;
         foreach (var (pn, v) in prms)
         {
             var arg = inputs.FirstOrDefault(a => string.Equals(a, pn, StringComparison.OrdinalIgnoreCase));
@@ -366,6 +394,7 @@ sealed class Session(TcpClient tcp)
                 foreach (var c in cursors)
                 {
                     using var f = new NpgsqlCommand($"fetch all from \"{c.Replace("\"", "\"\"")}\"", pg, tx) { CommandTimeout = 0 };
+                    current = f;
                     using var rd = f.ExecuteReader();
                     SendRows(o, rd, Out.TokDoneInProc);
                 }

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft SQL Server (not the real thing): the small text rewrite that lets the
 // T-SQL the project's code sends run on PostgreSQL. Not a T-SQL translator: it only handles
-// [bracketed] names, TOP n, CONVERT(type, expr[, style]), CAST(x AS datetime/nvarchar), splitting a
+// [bracketed] names, a dbo. prefix, TOP n, CONVERT(type, expr[, style]), CAST(x AS datetime/nvarchar), splitting a
 // batch on ';' and @name parameters. ISNULL, GETDATE, STUFF, LEN and text + text come from tsql.sql.
 using System.Text;
 using System.Text.RegularExpressions;
@@ -45,7 +45,12 @@ static class TSql
         return list;
     }
 
-    public static bool IsSet(string stmt) => Regex.IsMatch(stmt, @"^\s*set\s", RegexOptions.IgnoreCase);
+    // Drops leading SET ... lines (SET NOCOUNT ON, SET ANSI_..., SET TEXTSIZE ...): they are ignored.
+    public static string SkipSetLines(string stmt)
+    {
+        var m = Regex.Match(stmt, @"^\s*set\s[^\n]*(\n|$)", RegexOptions.IgnoreCase);
+        return m.Success ? SkipSetLines(stmt[m.Length..]) : stmt;
+    }
 
     public static string Rewrite(string sql)
     {
@@ -54,6 +59,7 @@ static class TSql
         sql = Tops(sql);
         sql = ReplaceCode(sql, @"\bas\s+datetime2?\b|\bas\s+smalldatetime\b", _ => "as timestamp");
         sql = ReplaceCode(sql, @"\bas\s+n(varchar|char)\b", x => "as " + x.Groups[1].Value);
+        sql = ReplaceCode(sql, @"\bdbo\.", _ => "");
         return sql;
     }
 
