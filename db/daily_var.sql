@@ -48,8 +48,7 @@ $$ language plpgsql;
 
 -- CheckDuplicateData: the stored rows of FileDate.
 -- DailyVar: replaces the rates of the work table's date (its header record) with the work table's records.
-drop function if exists SP_INSUP_Trans_DailyVar(varchar, varchar, anyelement, varchar, varchar);
-create function SP_INSUP_Trans_DailyVar(Module varchar, ModifyUser varchar, FileDate anyelement,
+create or replace function SP_INSUP_Trans_DailyVar(Module varchar, ModifyUser varchar, FileDate varchar,
     ExcSegmt varchar default null, FilePath varchar default null)
 returns table (DailyVar_Date timestamp, DailyVar_Symbol varchar, DailyVar_Series varchar, DailyVar_VarMargin numeric) as $$
 declare
@@ -57,7 +56,7 @@ declare
 begin
     if Module = 'CheckDuplicateData' then
         return query select v.DailyVar_Date, v.DailyVar_Symbol, v.DailyVar_Series, v.DailyVar_VarMargin
-            from Trans_DailyVar v where v.DailyVar_Date = FileDate::text::date;
+            from Trans_DailyVar v where v.DailyVar_Date = FileDate::date;
     elsif Module = 'DailyVar' then
         select to_date(t.Symbol, 'DDMMYYYY') into vardate from TempTableMarginVar t where t.RecordType = '10' limit 1;
         delete from Trans_DailyVar v where v.DailyVar_Date = vardate and v.DailyVar_ExchangeSegmentID = ExcSegmt::int;
@@ -65,7 +64,7 @@ begin
             DailyVar_SecurityVar, DailyVar_IndexVar, DailyVar_VarMargin, DailyVar_ExtremeLossRate, DailyVar_AdhocMargin,
             DailyVar_ApplicableMarginRate, DailyVar_CreateUser, DailyVar_CreateDateTime)
         select vardate, ExcSegmt::int, t.Symbol, t.Series, t.ISIN, t.SecurityVar::numeric, t.IndexVar::numeric, t.VarMargin::numeric,
-            t.ExtremeLossRate::numeric, t.AdhocMargin::numeric, t.ApplicableMarginRate::numeric, ModifyUser::int, FileDate::text::timestamp
+            t.ExtremeLossRate::numeric, t.AdhocMargin::numeric, t.ApplicableMarginRate::numeric, ModifyUser::int, FileDate::timestamp
         from TempTableMarginVar t where t.RecordType = '20';
     end if;
 end
