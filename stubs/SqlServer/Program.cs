@@ -74,10 +74,14 @@ static class Program
         lock (checkedDbs)
         {
             if (!checkedDbs.Add(db) || TsqlFile == null) return;
-            using var q = new NpgsqlCommand("select count(*) from pg_proc where proname = 'stuff'", pg);
-            if ((long)q.ExecuteScalar() > 0) return;
-            using var cmd = new NpgsqlCommand(File.ReadAllText(TsqlFile), pg);
-            cmd.ExecuteNonQuery();
+            try
+            {
+                using var q = new NpgsqlCommand("select count(*) from pg_proc where proname = 'stuff'", pg);
+                if ((long)q.ExecuteScalar() > 0) return;
+                using var cmd = new NpgsqlCommand(File.ReadAllText(TsqlFile), pg);
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception e) { Console.Error.WriteLine("tsql.sql: " + e.Message); }
         }
     }
 }
@@ -125,7 +129,7 @@ sealed class Session(TcpClient tcp)
     void Execute(Func<Out> work)
     {
         var task = Task.Run(work);
-        while (!task.Wait(20))
+        while (Task.WaitAny(new Task[] { task }, 20) < 0)
         {
             if (!tcp.GetStream().DataAvailable) continue;
             var (type, _, _) = ps.Read();
@@ -137,7 +141,14 @@ sealed class Session(TcpClient tcp)
             Send(o);
             return;
         }
-        Send(task.Result);
+        Out reply;
+        try { reply = task.Result; }
+        catch (Exception e)
+        {   // e.g. a parameter type the stand-in does not read
+            reply = new Out();
+            Fail(reply, e.InnerException ?? e, Out.TokDone, null);
+        }
+        Send(reply);
     }
 
     void PreLogin()
