@@ -25,6 +25,12 @@
 // PostgreSQL infers its type from where it is used: bit => '1'/'0', DateTime => 'yyyy-MM-dd
 // HH:mm:ss.fff', numbers in invariant culture, binary => '\x..' hex.
 //
+// An attention (cancel) packet is answered with a DONE carrying the attention bit; one that arrives
+// while a request runs also cancels the PostgreSQL command. A reset-connection flag on a pooled
+// connection's request is a no-op. Not supported: encryption, MARS, sql_variant/UDT/TVP
+// parameters, output parameters (sent values are used as inputs), bulk load, explicit
+// transactions of the client (transaction-manager requests get a bare DONE).
+//
 // tsql.sql (ISNULL, GETDATE, STUFF, LEN, CHARINDEX, text + text) is loaded by the start script after
 // the schema; this program also runs it itself the first time it opens a database where stuff() does
 // not exist yet. The small T-SQL text rewrite is in TSql.cs.
