@@ -19,11 +19,11 @@ namespace BackOffice.Tests
             Assert.Contains("ST1002", site.Html);
             Assert.DoesNotContain("ST1003", site.Html);
 
-            await site.PostBack("grdSplittrades", "CB|Show", new() { ["txtClient_hidden"] = "ALL", ["chktradecategory$0"] = null, ["chktradecategory$2"] = "on" });
+            await site.PostBack("grdSplittrades", "CB|Show", new() { ["txtClient_hidden"] = "ALL", ["chktradecategory$0"] = null, ["chktradecategory$2"] = "SQ" });
             Assert.Contains("ST1002", site.Html);
             Assert.DoesNotContain("ST1001", site.Html);
 
-            await site.PostBack("grdSplittrades", "CB|Show", new() { ["chktradecategory$0"] = "on", ["chktradecategory$2"] = null });
+            await site.PostBack("grdSplittrades", "CB|Show", new() { ["chktradecategory$0"] = "ALL", ["chktradecategory$2"] = null });
             Assert.Contains("ST1001", site.Html);
             Assert.Contains("ST1003", site.Html);
 
