@@ -80,6 +80,12 @@ namespace BackOffice.Tests
             Assert.Equal("Please Enter atleast one Nominee Details of 1st Nominee.", site.Alert());
             Assert.Null(Stored(contact, "Nominee_Name1"));
 
+            // A minor's guardian with ID type PAN (2) and no PAN.
+            await site.PostBack("chkNomineeMinor1", "", new() { ["txtNomenee1"] = "Arun Kumar", ["chkNomineeMinor1"] = "on" });
+            await site.Post(new() { ["txtNomineeMinorGurdianName1"] = "Usha Kumar", ["CmbNomineeMinorGurdianID1"] = "2", ["btnSave"] = "Save" });
+            Assert.Equal("Enter valid PAN for 1st Minor\\'s Guardian !", site.Alert());
+            Assert.Null(Stored(contact, "Nominee_Name1"));
+
             var viewer = await Open(contact, "viewer");
             await viewer.PostBack("chkNominee1", "", new() { ["chkNominee1"] = "on" });
             await viewer.Post(new() { ["txtNomenee1"] = "Arun Kumar", ["txtShareNominee1"] = "100", ["btnSave"] = "Save" });

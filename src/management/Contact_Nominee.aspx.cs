@@ -1396,37 +1396,37 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
                 {
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("Photograph & Signature") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("PAN") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("Aadhaar") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("Saving Bank account no.") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("Proof of Identity") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID1.SelectedItem.Text.Equals("Demat Account ID") && txtNomineeMinorGurdianID1.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 1st Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 1st Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID1.Focus();
                         return;
                     }
@@ -1441,37 +1441,37 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
                 {
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("Photograph & Signature") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("PAN") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("Aadhaar") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("Saving Bank account no.") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("Proof of Identity") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID2.SelectedItem.Text.Equals("Demat Account ID") && txtNomineeMinorGurdianID2.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 2nd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 2nd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID2.Focus();
                         return;
                     }
@@ -1486,37 +1486,37 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
                 {
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("Photograph & Signature") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Photograph & Signature for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("PAN") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid PAN for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("Aadhaar") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Aadhaar for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("Saving Bank account no.") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Saving Bank account no. for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("Proof of Identity") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Proof of Identity for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
                     if (CmbNomineeMinorGurdianID3.SelectedItem.Text.Equals("Demat Account ID") && txtNomineeMinorGurdianID3.Text.Length == 0)
                     {
-                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 3rd Minor's Guardian !');", true);
+                        Page.ClientScript.RegisterStartupScript(GetType(), "nomineealert", "alert('Enter valid Demat Account ID for 3rd Minor\\'s Guardian !');", true);
                         txtNomineeMinorGurdianID3.Focus();
                         return;
                     }
