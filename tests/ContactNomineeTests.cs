@@ -67,7 +67,7 @@ namespace BackOffice.Tests
         }
 
         [Fact]
-        public async Task RefusesSharesOver100AnEmptyNameAndAUserWhoMayNotSave()
+        public async Task RefusesSharesOver100AnEmptyNameAGuardianWithoutIDAndAUserWhoMayNotSave()
         {
             const string contact = "CLA0000002";
             var site = await Open(contact);
