@@ -2,6 +2,8 @@
 # Starts the site on loopback: PostgreSQL with db/ loaded afresh, the SQL Server stand-in,
 # fastcgi-mono-server4 and nginx. Run scripts/build.sh first. Stop with scripts/stop.sh.
 set -euo pipefail
+# The servers started here keep no descriptor the caller left open (such as a lock held around this script).
+for fd in 3 4 5 6 7 8 9; do eval "exec $fd>&-"; done
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=/tmp/backoffice-run
 PG_PORT=55432 FCGI_PORT=9010 HTTP_PORT=8088
