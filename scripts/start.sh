@@ -19,7 +19,7 @@ if [ ! -d "$RUN/pg" ]; then
     as_pg "$PGBIN/initdb -D $RUN/pg -U postgres -A trust >/dev/null"
 fi
 as_pg "$PGBIN/pg_ctl -D $RUN/pg -l $RUN/pg.log -w -o '-p $PG_PORT -k /tmp -c listen_addresses=127.0.0.1' start >/dev/null"
-PSQL="psql -q -X -v ON_ERROR_STOP=1 -h 127.0.0.1 -p $PG_PORT -U postgres"
+PSQL="env PGOPTIONS=-cclient_min_messages=warning psql -q -X -v ON_ERROR_STOP=1 -h 127.0.0.1 -p $PG_PORT -U postgres"
 $PSQL -d postgres -c "drop database if exists backoffice" -c "create database backoffice" >/dev/null
 for f in "$ROOT/db/schema.sql" "$ROOT/stubs/SqlServer/tsql.sql" $(ls "$ROOT"/db/*.sql | grep -v -e /schema.sql -e /seed.sql) "$ROOT/db/seed.sql"; do
     [ -f "$f" ] && $PSQL -d backoffice -f "$f" >/dev/null
