@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -40,7 +41,7 @@ namespace BackOffice.Tests
             Assert.DoesNotContain($">{b + 3}<", site.Html);   // another date
 
             string box = Regex.Match(site.Html, "name=\"([^\"]*chb1)\"").Groups[1].Value;
-            var cancel = new System.Collections.Generic.Dictionary<string, string> { [box] = "on", ["txtreason"] = "wrong ISIN", ["cmdcancel"] = "Cancel batches" };
+            var cancel = new Dictionary<string, string> { [box] = "on", ["txtreason"] = "wrong ISIN", ["cmdcancel"] = "Cancel batches" };
             if (dp == "NSDL")
             {
                 // The response names line 2 of the batch file: slip T7002 is rejected.
@@ -54,7 +55,7 @@ namespace BackOffice.Tests
                 await site.Post(cancel);
             Assert.Equal("Cancelled successfully", site.Alert());
             Assert.Equal("2 wrong ISIN", Db.Scalar($"select {p}Status || ' ' || {p}CancelReason from {t} where {p}Number = {b + 1}"));
-            Assert.Equal(0L, Db.Scalar($"select count(*) from Trans_nsdlOffline where NsdlOffline_BatchNumber = {b + 1}") );
+            Assert.Equal(0L, Db.Scalar($"select count(*) from Trans_nsdlOffline where NsdlOffline_BatchNumber = {b + 1}"));
             Assert.Equal(0L, Db.Scalar($"select count(*) from Trans_CdslOffline where CdslOffline_BatchNumber = {b + 1}"));
 
             await site.Post(new() { ["Button1"] = "Show" });
