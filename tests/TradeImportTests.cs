@@ -65,6 +65,7 @@ namespace BackOffice.Tests
             Assert.Contains("LOCKED", (string)Import(good, date, "N", "Y")[0][0][0]);
             Assert.Equal("3 trade(s) deleted", Assert.Single(Import(good, "1900-01-01", "N", "Y"))[0][0]);
             Assert.Equal("0", Count());
+            System.IO.File.Delete(good); System.IO.File.Delete(unknown);
         }
 
         static string File(string source, string lines)
