@@ -154,6 +154,20 @@ create table Master_CDSLClients (
     primary key (CDSLClients_DPID, CdslClients_BenAccountNumber)
 );
 
+-- NSDL business partners (clearing corporations among them) and the market types of each.
+create table master_nsdlbplist (
+    nsdlbplist_bpid varchar(8) not null,
+    nsdlbplist_bpname varchar(100),
+    nsdlbplist_associatedccid varchar(8),
+    NsdlBPList_BPRole int
+);
+
+create table Master_NsdlMarketTypes (
+    NsdlMarketType_CCID varchar(8) not null,
+    NsdlMarketType_dpmcode varchar(5) not null,
+    NsdlMarketType_Description varchar(50) not null
+);
+
 -- The ledger the balances are read from.
 create table Trans_AccountsLedger (
     AccountsLedger_ID serial primary key,
