@@ -31,9 +31,8 @@
 // parameters, output parameters (sent values are used as inputs), bulk load, explicit
 // transactions of the client (transaction-manager requests get a bare DONE).
 //
-// tsql.sql (ISNULL, GETDATE, STUFF, LEN, CHARINDEX, text + text) is loaded by the start script after
-// the schema; this program also runs it itself the first time it opens a database where stuff() does
-// not exist yet. The small T-SQL text rewrite is in TSql.cs.
+// tsql.sql (ISNULL, GETDATE, STUFF, LEN, CHARINDEX, text + text) is loaded into the database by the
+// start script after the schema. The small T-SQL text rewrite is in TSql.cs.
 using System.Net;
 using System.Net.Sockets;
 using System.Numerics;
@@ -48,8 +47,6 @@ namespace SqlServerStandIn;
 static class Program
 {
     public static string PgConn;
-    public static string TsqlFile;
-    static readonly HashSet<string> checkedDbs = new();
 
     static string SourceDir([CallerFilePath] string p = "") => Path.GetDirectoryName(p);
 
@@ -61,8 +58,6 @@ static class Program
         var js = JsonDocument.Parse(File.ReadAllText(settings)).RootElement;
         int port = js.GetProperty("Port").GetInt32();
         PgConn = js.GetProperty("Postgres").GetString();
-        TsqlFile = new[] { Path.Combine(Path.GetDirectoryName(Path.GetFullPath(settings)), "tsql.sql"), Path.Combine(SourceDir(), "tsql.sql") }
-            .FirstOrDefault(File.Exists);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}, PostgreSQL: {PgConn}");
@@ -71,23 +66,6 @@ static class Program
             var c = listener.AcceptTcpClient();
             c.NoDelay = true;
             new Thread(new Session(c).Run) { IsBackground = true }.Start();
-        }
-    }
-
-    // Runs tsql.sql once per database and process when its functions are missing.
-    public static void EnsureTsql(NpgsqlConnection pg, string db)
-    {
-        lock (checkedDbs)
-        {
-            if (!checkedDbs.Add(db) || TsqlFile == null) return;
-            try
-            {
-                using var q = new NpgsqlCommand("select count(*) from pg_proc where proname = 'stuff'", pg);
-                if ((long)q.ExecuteScalar() > 0) return;
-                using var cmd = new NpgsqlCommand(File.ReadAllText(TsqlFile), pg);
-                cmd.ExecuteNonQuery();
-            }
-            catch (Exception e) { Console.Error.WriteLine("tsql.sql: " + e.Message); }
         }
     }
 }
@@ -183,7 +161,6 @@ sealed class Session(TcpClient tcp)
         {
             pg = new NpgsqlConnection(Program.PgConn + ";Database=" + db);
             pg.Open();
-            Program.EnsureTsql(pg, db);
         }
         catch (Exception e)
         {
