@@ -13,9 +13,10 @@ drop type if exists trade_import_line;
 create type trade_import_line as (trade_date date, trade_number varchar, client_code varchar, product varchar,
     buy_sell char(1), quantity numeric, price numeric);
 
--- The work of all four procedures. Result sets: a message row (LOCKED, EXPIRED, ERROR, or the
--- delete's count), or [0] the summary per date and client, [1] the clients and [2] the products the
--- masters lack (nothing is stored while any is missing). Opening trades replace the file's dates' ones.
+-- The work of all four procedures. Result sets: a message row (LOCKED, EXPIRED while the licence has
+-- expired or for a trade dated after it, ERROR, or the delete's count), or [0] the summary per date
+-- and client, [1] the clients and [2] the products the masters lack (nothing is stored while any is
+-- missing). Opening trades replace the file's dates' ones.
 create function Import_Trades(source varchar, filepath varchar, modifyuser varchar, segment int, companyid varchar,
     lockdate date, expiredate date, reimport varchar, "delete" varchar, opening boolean) returns setof refcursor as $$
 declare
@@ -35,7 +36,7 @@ begin
 
     if exists (select 1 from unnest(dates) d where d <= lockdate) then
         open c0 for select 'LOCKED: trades on or before ' || to_char(lockdate, 'DD-MM-YYYY') || ' are locked' as Message;
-    elsif exists (select 1 from unnest(dates) d where d > expiredate) then
+    elsif current_date > expiredate or exists (select 1 from unnest(dates) d where d > expiredate) then
         open c0 for select 'EXPIRED: the licence expired on ' || to_char(expiredate, 'DD-MM-YYYY') as Message;
     elsif "delete" = 'Y' then
         delete from trans_CustomerTrades

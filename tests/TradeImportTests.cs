@@ -21,10 +21,25 @@ namespace BackOffice.Tests
         {
             var site = await Site.SignIn("NSE-CM");
             await site.Get("management/" + page);
-            byte[] file = Encoding.ASCII.GetBytes(Header + "2031-02-03," + tradeNo + ",C001,RELIANCE,B,10,2500\n");
+            // Trades dated before the expiry: the expired licence refuses them all the same.
+            byte[] file = Encoding.ASCII.GetBytes(Header + "2023-07-17," + tradeNo + ",C001,RELIANCE,B,10,2500\n");
             await site.Post(new() { ["BtnSave"] = "Import" }, ("OFDSelectFile", tradeNo + ".csv", file));
             Assert.Contains("EXPIRED", site.Alert());
             Assert.Equal(0L, Db.Scalar("select count(*) from trans_CustomerTrades where CustomerTrades_TradeNumber = @n", ("n", tradeNo)));
+        }
+
+        [Fact]
+        public async Task ThroughTheGalaxyPageOpeningTradesAreStoredAndSummed()
+        {
+            Db.Execute("delete from trans_CustomerTrades where CustomerTrades_TradeNumber like 'TIP-GO%'");
+            var site = await Site.SignIn("NSE-CM");
+            await site.Get("management/Frm_INGXTRADES.aspx");
+            byte[] file = Encoding.ASCII.GetBytes(Header + "2023-07-17,TIP-GO1,C001,RELIANCE,B,10,2500\n2023-07-17,TIP-GO2,C001,INFY,S,4,1500\n");
+            await site.Post(new() { ["ComboChooseFile"] = "1", ["BtnSave"] = "Import" }, ("OFDSelectFile", "TIP-GO.csv", file));
+            Assert.Null(site.Alert());
+            Assert.Matches("17-07-2023</td><td>C001</td><td>2</td><td>14(\\.0+)?</td><td>31000(\\.0+)?<", site.Html);
+            Assert.Equal(2L, Db.Scalar("select count(*) from trans_CustomerTrades where CustomerTrades_TradeNumber like 'TIP-GO%' and CustomerTrades_IsOpening and CustomerTrades_Source = 'Galaxy'"));
+            Db.Execute("delete from trans_CustomerTrades where CustomerTrades_TradeNumber like 'TIP-GO%'");
         }
 
         // Behind the licence check: the procedure called with a later expiry.
