@@ -43,7 +43,7 @@ namespace BackOffice.Tests
             {
                 ["txtNomenee1"] = "Kiran Mehta", ["txtShareNominee1"] = "60", ["CmbNomineeRelation1"] = "2", ["cmbNomineeCity1"] = "2",
                 ["CmbNomineeID1"] = "2", ["txtNomineeID1"] = "ABCPK1111K",
-                ["txtNomenee2"] = "Meena Mehta", ["txtShareNominee2"] = "40", ["btnSave"] = "Save",
+                ["txtNomenee2"] = "Meena Mehta", ["txtShareNominee2"] = "40", ["CmbNomineeID2"] = "1", ["txtNomineeID2"] = "PS-2231", ["btnSave"] = "Save",
             });
             Assert.Equal("Updated Succesfully", site.Alert());
             Assert.Equal(60m, Stored("CLA0000001", "Nominee_Share1"));
@@ -64,6 +64,9 @@ namespace BackOffice.Tests
             Assert.Equal("2", fields["cmbNomineeCity1"]);
             Assert.Equal("2", fields["CmbNomineeID1"]);
             Assert.Equal("ABCPK1111K", fields["txtNomineeID1"]);
+            Assert.Contains("<option selected=\"selected\" value=\"1\">Photograph &amp; Signature</option>", site.Html);
+            Assert.Equal("1", fields["CmbNomineeID2"]);
+            Assert.Equal("PS-2231", fields["txtNomineeID2"]);
         }
 
         [Fact]
