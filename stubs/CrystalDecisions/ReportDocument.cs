@@ -16,11 +16,6 @@ namespace CrystalDecisions.Shared
 
 namespace CrystalDecisions.CrystalReports.Engine
 {
-    public class LoadSaveReportException : Exception
-    {
-        public LoadSaveReportException(string message) : base(message) { }
-    }
-
     public class ReportDocument
     {
         DataTable data;
@@ -29,7 +24,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         public void Load(string fileName)
         {
             if (!File.Exists(fileName))
-                throw new LoadSaveReportException("Load report failed.");
+                throw new FileNotFoundException("Load report failed.", fileName);
         }
 
         public void SetDataSource(DataTable dataTable) { data = dataTable; }

@@ -4,9 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Globalization;
-using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -15,14 +13,11 @@ using Script = DevExpress.Web.ASPxClasses.ClientScript;
 
 namespace DevExpress.Web.ASPxEditors
 {
-    /// <summary>Shared part of ASPxTextBox and ASPxDateEdit: an &lt;input type=text&gt; with a client object.</summary>
+    /// <summary>Shared part of ASPxTextBox and ASPxDateEdit: an &lt;input type=text&gt;.</summary>
     public abstract class ASPxTextEditBase : TextBox
     {
-        private Dictionary<string, object> jsProperties;
-        public string ClientInstanceName { get { return (string)ViewState["CIN"]; } set { ViewState["CIN"] = value; } }
         /// <summary>False renders the input disabled; its Text then keeps its ViewState value (a disabled input is not posted).</summary>
         public bool ClientEnabled { get { return (bool?)ViewState["CE"] ?? true; } set { ViewState["CE"] = value; } }
-        public Dictionary<string, object> JSProperties { get { return jsProperties ?? (jsProperties = new Dictionary<string, object>()); } }
 
         protected override void OnPreRender(EventArgs e)
         {
@@ -33,16 +28,6 @@ namespace DevExpress.Web.ASPxEditors
         {
             base.AddAttributesToRender(writer);
             if (!ClientEnabled) writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
-        }
-        protected virtual string ExtraMethods { get { return ""; } }
-        protected override void Render(HtmlTextWriter w)
-        {
-            base.Render(w);
-            Script.Render(w, this, ClientInstanceName,
-                "GetValue:function(){return this.GetText();},SetValue:function(v){this.SetText(v);}," +
-                "GetText:function(){return el().value;},SetText:function(t){el().value=t==null?'':t;}," +
-                "GetEnabled:function(){return !el().disabled;},SetEnabled:function(b){el().disabled=!b;}," +
-                "GetInputElement:function(){return el();},Focus:function(){el().focus();}" + ExtraMethods, jsProperties, null);
         }
     }
 
@@ -66,7 +51,6 @@ namespace DevExpress.Web.ASPxEditors
         }
         public EditFormat EditFormat { get { return (EditFormat?)ViewState["EF"] ?? EditFormat.Date; } set { ViewState["EF"] = value; } }
         public DateTime MinDate { get { return (DateTime?)ViewState["Min"] ?? DateTime.MinValue; } set { ViewState["Min"] = value; } }
-        public DateTime MaxDate { get { return (DateTime?)ViewState["Max"] ?? DateTime.MaxValue; } set { ViewState["Max"] = value; } }
 
         private string Format(DateTime d) { return d.ToString(EditFormatString, CultureInfo.InvariantCulture); }
         private DateTime? Parse(string s)
@@ -110,32 +94,11 @@ namespace DevExpress.Web.ASPxEditors
             writer.AddAttribute("placeholder", EditFormatString);
             base.AddAttributesToRender(writer);
         }
-        // The client GetValue/SetValue use a Date object, read/written with the numeric parts of the format.
-        protected override string ExtraMethods
-        {
-            get
-            {
-                return ",fmt:" + Script.Literal(EditFormatString) +
-                    ",GetValue:function(){var f=this.fmt,t=el().value;if(!t)return null;var n=t.split(/[^0-9]+/),o=f.split(/[^dMy]+/),d={};" +
-                    "for(var i=0;i<o.length;i++)d[o[i].charAt(0)]=+n[i];if(!d.y||!d.M||!d.d)return null;return new Date(d.y,d.M-1,d.d);}," +
-                    "SetValue:function(v){if(!v){el().value='';return;}if(!(v instanceof Date)){el().value=v;return;}" +
-                    "function p(x){return (x<10?'0':'')+x;}el().value=this.fmt.replace('yyyy',v.getFullYear()).replace('MM',p(v.getMonth()+1)).replace('dd',p(v.getDate()));}," +
-                    "GetDate:function(){return this.GetValue();},SetDate:function(v){this.SetValue(v);}";
-            }
-        }
-    }
-
-    /// <summary>Lets markup write ValueType="System.Int32".</summary>
-    public class TypeNameConverter : TypeConverter
-    {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) { return sourceType == typeof(string); }
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) { return Type.GetType((string)value, true); }
     }
 
     public class ListEditItem
     {
         public ListEditItem() { }
-        public ListEditItem(string text) : this(text, text) { }
         public ListEditItem(string text, object value) { Text = text; Value = value; }
         public string Text { get; set; }
         public object Value { get; set; }
@@ -147,20 +110,7 @@ namespace DevExpress.Web.ASPxEditors
         public ListEditItem this[int index] { get { return (ListEditItem)List[index]; } }
         public void Add(ListEditItem item) { List.Add(item); }
         public ListEditItem Add(string text, object value) { var i = new ListEditItem(text, value); Add(i); return i; }
-        public ListEditItem Add(string text) { return Add(text, text); }
-        public void Insert(int index, ListEditItem item) { List.Insert(index, item); }
         public int IndexOf(ListEditItem item) { return List.IndexOf(item); }
-        public ListEditItem FindByText(string text)
-        {
-            foreach (ListEditItem i in List) if (i.Text == text) return i;
-            return null;
-        }
-        public ListEditItem FindByValue(object value)
-        {
-            string v = Convert.ToString(value, CultureInfo.InvariantCulture);
-            foreach (ListEditItem i in List) if (Convert.ToString(i.Value, CultureInfo.InvariantCulture) == v) return i;
-            return null;
-        }
     }
 
     /// <summary>
@@ -183,8 +133,6 @@ namespace DevExpress.Web.ASPxEditors
         public string ClientInstanceName { get { return (string)ViewState["CIN"]; } set { ViewState["CIN"] = value; } }
         public bool AutoPostBack { get { return (bool?)ViewState["APB"] ?? false; } set { ViewState["APB"] = value; } }
         public bool ClientEnabled { get { return (bool?)ViewState["CE"] ?? true; } set { ViewState["CE"] = value; } }
-        [TypeConverter(typeof(TypeNameConverter))]
-        public Type ValueType { get; set; }
         public Dictionary<string, object> JSProperties { get { return jsProperties ?? (jsProperties = new Dictionary<string, object>()); } }
 
         public int SelectedIndex
@@ -196,21 +144,6 @@ namespace DevExpress.Web.ASPxEditors
         {
             get { int i = SelectedIndex; return i >= 0 ? items[i] : null; }
             set { SelectedIndex = value == null ? -1 : items.IndexOf(value); }
-        }
-        public object Value
-        {
-            get { var i = SelectedItem; return i == null ? null : ConvertValue(i.Value); }
-            set { var i = value == null ? null : items.FindByValue(value); SelectedIndex = items.IndexOf(i); }
-        }
-        public string Text
-        {
-            get { var i = SelectedItem; return i == null ? "" : i.Text; }
-            set { var i = items.FindByText(value); SelectedIndex = items.IndexOf(i); }
-        }
-        private object ConvertValue(object v)
-        {
-            if (ValueType == null || v == null || ValueType.IsInstanceOfType(v)) return v;
-            try { return Convert.ChangeType(v, ValueType, CultureInfo.InvariantCulture); } catch { return v; }
         }
 
         public event EventHandler SelectedIndexChanged
@@ -302,16 +235,8 @@ namespace DevExpress.Web.ASPxEditors
             OnCustomJSProperties(e);
             Script.Render(w, this, ClientInstanceName,
                 "PerformCallback:function(a){" + Script.PostBack(this, "'CB|'+(a==null?'':a)") + ";}," +
-                "opt:function(){var s=el();return s.selectedIndex<0?null:s.options[s.selectedIndex];}," +
-                "GetSelectedIndex:function(){var o=this.opt();return o&&o.value!='-1'?+o.value:-1;}," +
-                "SetSelectedIndex:function(i){var s=el();for(var k=0;k<s.options.length;k++)if(s.options[k].value==String(i))s.selectedIndex=k;}," +
-                "GetSelectedItem:function(){var o=this.opt();return o&&o.value!='-1'?{index:+o.value,text:o.text,value:o.getAttribute('data-value')}:null;}," +
-                "GetValue:function(){var i=this.GetSelectedItem();return i?i.value:null;}," +
-                "SetValue:function(v){var s=el();for(var k=0;k<s.options.length;k++)if(s.options[k].value!='-1'&&s.options[k].getAttribute('data-value')==String(v))s.selectedIndex=k;}," +
-                "GetText:function(){var i=this.GetSelectedItem();return i?i.text:'';}," +
-                "SetText:function(t){var s=el();for(var k=0;k<s.options.length;k++)if(s.options[k].text==t)s.selectedIndex=k;}," +
-                "GetItemCount:function(){return " + items.Count + ";}," +
-                "GetEnabled:function(){return !el().disabled;},SetEnabled:function(b){el().disabled=!b;},Focus:function(){el().focus();}",
+                "GetValue:function(){var s=el(),o=s.options[s.selectedIndex];return o&&o.value!='-1'?o.getAttribute('data-value'):null;}," +
+                "SetValue:function(v){var s=el();for(var k=0;k<s.options.length;k++)if(s.options[k].value!='-1'&&s.options[k].getAttribute('data-value')==String(v))s.selectedIndex=k;}",
                 jsProperties, e.Properties);
         }
     }

@@ -39,19 +39,10 @@ namespace DevExpress.Web.ASPxGridView
 
     public class GridViewDataTextColumn : GridViewDataColumn { }
 
-    public class GridViewCommandColumnButton
-    {
-        public bool Visible { get; set; }
-        public string Text { get; set; }
-    }
-
-    /// <summary>Markup: &lt;dxwgv:GridViewCommandColumn&gt;&lt;DeleteButton Visible="True" /&gt;&lt;/...&gt; or ShowDeleteButton="True".</summary>
+    /// <summary>Markup: &lt;dxwgv:GridViewCommandColumn ShowDeleteButton="True" /&gt;.</summary>
     public class GridViewCommandColumn : GridViewColumn
     {
-        private readonly GridViewCommandColumnButton deleteButton = new GridViewCommandColumnButton { Text = "Delete" };
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public GridViewCommandColumnButton DeleteButton { get { return deleteButton; } }
-        public bool ShowDeleteButton { get { return deleteButton.Visible; } set { deleteButton.Visible = value; } }
+        public bool ShowDeleteButton { get; set; }
     }
 
     public class GridViewColumnCollection : CollectionBase
@@ -69,8 +60,6 @@ namespace DevExpress.Web.ASPxGridView
             }
         }
         public void Add(GridViewColumn column) { List.Add(column); }
-        public void Insert(int index, GridViewColumn column) { List.Insert(index, column); }
-        public int IndexOf(GridViewColumn column) { return List.IndexOf(column); }
     }
 
     // ---- settings, templates -------------------------------------------------------------------
@@ -116,18 +105,7 @@ namespace DevExpress.Web.ASPxGridView
     }
     public delegate void ASPxGridViewClientJSPropertiesEventHandler(object sender, ASPxGridViewClientJSPropertiesEventArgs e);
 
-    public enum GridViewRowType { Data, EmptyDataRow, Header, Filter, EditForm }
-
-    public class ASPxGridViewTableRowEventArgs : EventArgs
-    {
-        private readonly Dictionary<string, string> values;
-        internal ASPxGridViewTableRowEventArgs(GridViewRowType rowType, int visibleIndex, object keyValue, Dictionary<string, string> values)
-        { RowType = rowType; VisibleIndex = visibleIndex; KeyValue = keyValue; this.values = values; }
-        public GridViewRowType RowType { get; private set; }
-        public int VisibleIndex { get; private set; }
-        public object KeyValue { get; private set; }
-        public object GetValue(string fieldName) { string v; return values != null && values.TryGetValue(fieldName, out v) ? v : null; }
-    }
+    public class ASPxGridViewTableRowEventArgs : EventArgs { }
     public delegate void ASPxGridViewTableRowEventHandler(object sender, ASPxGridViewTableRowEventArgs e);
 
     // ---- the grid ------------------------------------------------------------------------------
@@ -166,7 +144,6 @@ namespace DevExpress.Web.ASPxGridView
 
         public object DataSource { get; set; }
         public string DataSourceID { get { return (string)ViewState["DSID"] ?? ""; } set { ViewState["DSID"] = value; } }
-        public string DataMember { get { return (string)ViewState["DM"] ?? ""; } set { ViewState["DM"] = value; } }
         public string KeyFieldName { get { return (string)ViewState["KFN"] ?? ""; } set { ViewState["KFN"] = value; } }
         public string ClientInstanceName { get { return (string)ViewState["CIN"]; } set { ViewState["CIN"] = value; } }
         public string FilterExpression { get { return (string)ViewState["FE"] ?? ""; } set { ViewState["FE"] = value; } }
@@ -194,7 +171,7 @@ namespace DevExpress.Web.ASPxGridView
             }
             throw new HttpException("ASPxGridView '" + ID + "': data source '" + DataSourceID + "' not found.");
         }
-        private DataSourceView View { get { return DataSourceID.Length == 0 ? null : FindDataSource().GetView(DataMember); } }
+        private DataSourceView View { get { return DataSourceID.Length == 0 ? null : FindDataSource().GetView(""); } }
 
         public override void DataBind()
         {
@@ -204,7 +181,7 @@ namespace DevExpress.Web.ASPxGridView
             else
             {
                 object ds = DataSource;
-                if (ds is DataSet) ds = ((DataSet)ds).Tables.Count == 0 ? null : (DataMember.Length > 0 ? ((DataSet)ds).Tables[DataMember] : ((DataSet)ds).Tables[0]);
+                if (ds is DataSet) ds = ((DataSet)ds).Tables.Count == 0 ? null : ((DataSet)ds).Tables[0];
                 if (ds is DataTable) ds = ((DataTable)ds).DefaultView;
                 if (ds is IListSource) ds = ((IListSource)ds).GetList();
                 data = ds as IEnumerable;
@@ -394,16 +371,14 @@ namespace DevExpress.Web.ASPxGridView
             for (int r = 0; r < VisibleRowCount; r++)
             {
                 string key = Cell(r, KeyFieldName);
-                var rowValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                for (int f = 0; f < fields.Length; f++) rowValues[fields[f]] = values[r * fields.Length + f];
-                OnHtmlRowCreated(new ASPxGridViewTableRowEventArgs(GridViewRowType.Data, r, KeyOf(key), rowValues));
+                OnHtmlRowCreated(new ASPxGridViewTableRowEventArgs());
                 w.Write("<tr class=\"dxgvDataRow\" data-key=\"" + HttpUtility.HtmlAttributeEncode(key) + "\" data-index=\"" + r + "\">");
                 foreach (var c in cols)
                 {
                     w.Write("<td>");
                     var cmd = c as GridViewCommandColumn;
-                    if (cmd != null && cmd.DeleteButton.Visible)
-                        w.Write("<a class=\"dxgvDelete\" href=\"" + PostBackHref("DEL|" + key) + "\">" + HttpUtility.HtmlEncode(cmd.DeleteButton.Text ?? "Delete") + "</a>");
+                    if (cmd != null && cmd.ShowDeleteButton)
+                        w.Write("<a class=\"dxgvDelete\" href=\"" + PostBackHref("DEL|" + key) + "\">Delete</a>");
                     else if (c is GridViewDataColumn)
                         w.Write(HttpUtility.HtmlEncode(Cell(r, ((GridViewDataColumn)c).FieldName)));
                     w.Write("</td>");
@@ -425,11 +400,7 @@ namespace DevExpress.Web.ASPxGridView
             OnCustomJSProperties(e);
             Script.Render(w, this, ClientInstanceName,
                 "PerformCallback:function(a){" + Script.PostBack(this, "'CB|'+(a==null?'':a)") + ";}," +
-                "DeleteRowByKey:function(k){" + Script.PostBack(this, "'DEL|'+k") + ";}," +
-                "DeleteRow:function(i){var r=this.rows()[i];if(r)this.DeleteRowByKey(r.getAttribute('data-key'));}," +
-                "UpdateEdit:function(){" + Script.PostBack(this, "'UPDATE'") + ";},CancelEdit:function(){" + Script.PostBack(this, "'CANCEL'") + ";}," +
                 "rows:function(){return document.getElementById(id+'_DXMainTable').querySelectorAll('tr.dxgvDataRow');}," +
-                "GetVisibleRowsOnPage:function(){return this.rows().length;}," +
                 "GetRowKey:function(i){var r=this.rows()[i];return r?r.getAttribute('data-key'):null;}," +
                 "ApplyFilter:function(){var t=document.getElementById(id+'_DXMainTable'),f=t.querySelectorAll('tr.dxgvFilterRow input'),rs=this.rows();" +
                 "for(var i=0;i<rs.length;i++){var ok=true;for(var j=0;j<f.length;j++){var v=f[j].value.toLowerCase(),c=rs[i].cells[+f[j].getAttribute('data-col')];" +

@@ -17,7 +17,6 @@ namespace DevExpress.Web.ASPxGridView.Export
     public class ASPxGridViewExporter : Control
     {
         public string GridViewID { get; set; }
-        public string FileName { get; set; }
 
         protected override void Render(HtmlTextWriter writer) { }
 
@@ -45,7 +44,7 @@ namespace DevExpress.Web.ASPxGridView.Export
             List<string[]> rows;
             Grid.GetExportData(out captions, out rows);
             byte[] body = format(captions, rows);
-            string name = !string.IsNullOrEmpty(FileName) ? FileName : !string.IsNullOrEmpty(GridViewID) ? GridViewID : "export";
+            string name = !string.IsNullOrEmpty(GridViewID) ? GridViewID : "export";
             HttpResponse r = HttpContext.Current.Response;
             r.Clear();
             r.ContentType = contentType;

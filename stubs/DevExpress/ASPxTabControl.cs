@@ -44,21 +44,17 @@ namespace DevExpress.Web.ASPxTabControl
         internal TabPageCollection(ASPxPageControl owner) { this.owner = owner; }
         public TabPage this[int index] { get { return (TabPage)List[index]; } }
         public void Add(TabPage page) { List.Add(page); }
-        public int IndexOf(TabPage page) { return List.IndexOf(page); }
         public TabPage FindByName(string name)
         {
             foreach (TabPage p in List) if (p.Name == name) return p;
             return null;
         }
         protected override void OnInsertComplete(int index, object value) { owner.Controls.Add((TabPage)value); }
-        protected override void OnRemoveComplete(int index, object value) { owner.Controls.Remove((TabPage)value); }
-        protected override void OnClearComplete() { owner.Controls.Clear(); }
     }
 
     /// <summary>
     /// Tabs rendered as links over the pages' contents; switching is done in the browser and the
-    /// active index posts back in a hidden field (ActiveTabChanged fires on the next postback, at once
-    /// when AutoPostBack is true).
+    /// active index posts back in a hidden field (ActiveTabChanged fires on the next postback).
     /// </summary>
     [ParseChildren(true)]
     [PersistChildren(false)]
@@ -76,8 +72,6 @@ namespace DevExpress.Web.ASPxTabControl
         {
             get { var t = TabPages; return ActiveTabIndex >= 0 && ActiveTabIndex < t.Count ? t[ActiveTabIndex] : null; }
         }
-        public bool AutoPostBack { get { return (bool?)ViewState["APB"] ?? false; } set { ViewState["APB"] = value; } }
-        public string ClientInstanceName { get { return (string)ViewState["CIN"]; } set { ViewState["CIN"] = value; } }
 
         public event TabControlEventHandler ActiveTabChanged
         {
@@ -118,8 +112,8 @@ namespace DevExpress.Web.ASPxTabControl
             {
                 TabPage p = pages[i];
                 if (!p.Visible) continue;
-                w.Write("<a href=\"#\" id=\"" + ClientID + "_T" + i + "\" data-tab-name=\"" + HttpUtility.HtmlAttributeEncode(p.Name) +
-                    "\" onclick=\"window[" + HttpUtility.HtmlAttributeEncode(Script.Literal(Script.Name(this, ClientInstanceName))) +
+                w.Write("<a href=\"#\" id=\"" + ClientID + "_T" + i +
+                    "\" onclick=\"window[" + HttpUtility.HtmlAttributeEncode(Script.Literal(Script.Name(this, null))) +
                     "].SetActiveTabIndex(" + i + ");return false;\" style=\"padding:2px 8px;margin-right:2px;border:1px solid #999;" +
                     (i == active ? "font-weight:bold;" : "") + (p.ClientVisible ? "" : "display:none;") + "\">" +
                     HttpUtility.HtmlEncode(p.Text) + "</a>");
@@ -134,17 +128,11 @@ namespace DevExpress.Web.ASPxTabControl
                 w.Write("</div>");
             }
             string methods =
-                "GetActiveTabIndex:function(){return +document.getElementById(id+'_ATI').value;}," +
                 "SetActiveTabIndex:function(i){var t=document.getElementById(id+'_T'+i);if(!t)return;" +
                 "for(var k=0;k<" + pages.Count + ";k++){var c=document.getElementById(id+'_C'+k),h=document.getElementById(id+'_T'+k);" +
                 "if(c)c.style.display=k==i?'':'none';if(h)h.style.fontWeight=k==i?'bold':'';}" +
-                "document.getElementById(id+'_ATI').value=i;" + (AutoPostBack ? Script.PostBack(this, "''") + ";" : "") + "}," +
-                "GetTabByName:function(n){for(var k=0;k<" + pages.Count + ";k++){var h=document.getElementById(id+'_T'+k);" +
-                "if(h&&h.getAttribute('data-tab-name')==n)return this.GetTab(k);}return null;}," +
-                "GetTab:function(k){var h=document.getElementById(id+'_T'+k);return h?{index:k,name:h.getAttribute('data-tab-name')," +
-                "GetVisible:function(){return h.style.display!='none';},SetVisible:function(b){h.style.display=b?'':'none';" +
-                "var c=document.getElementById(id+'_C'+k);if(!b&&c)c.style.display='none';}}:null;}";
-            Script.Render(w, this, ClientInstanceName, methods, null, null);
+                "document.getElementById(id+'_ATI').value=i;}";
+            Script.Render(w, this, null, methods, null, null);
         }
     }
 }
