@@ -5,8 +5,7 @@
 // the Initial Catalog named at login; any user and password are accepted. It holds no logic of the
 // project: the tables, procedures (PostgreSQL functions) and data are the project's own, in db/.
 //
-// Run: dotnet stubs/SqlServer/bin/SqlServerStandIn.dll [path/to/settings.json]
-//   (without an argument it reads settings.json from its own source folder).
+// Run: dotnet stubs/SqlServer/bin/SqlServerStandIn.dll path/to/settings.json
 //
 // Conventions for the project's PostgreSQL functions that stand for stored procedures:
 //  (1) A function returning `setof refcursor` (or one refcursor) yields one result set per cursor, in
@@ -23,20 +22,20 @@
 // not have are dropped; arguments the caller leaves out take the function's defaults.
 // Every parameter value is bound as text of type "unknown" (Npgsql's NpgsqlDbType.Unknown), so
 // PostgreSQL infers its type from where it is used: bit => '1'/'0', DateTime => 'yyyy-MM-dd
-// HH:mm:ss.fff', numbers in invariant culture, binary => '\x..' hex.
+// HH:mm:ss.fff', numbers in invariant culture. The parameter types read are those the pages send:
+// int and bigint, bit, decimal, datetime, varchar and nvarchar.
 //
 // An attention (cancel) packet is answered with a DONE carrying the attention bit; one that arrives
 // while a request runs also cancels the PostgreSQL command. A reset-connection flag on a pooled
-// connection's request is a no-op. Not supported: encryption, MARS, sql_variant/UDT/TVP
-// parameters, output parameters (sent values are used as inputs), bulk load, explicit
+// connection's request is a no-op. Not supported: encryption, MARS, parameters of other types,
+// output parameters (sent values are used as inputs), bulk load, explicit
 // transactions of the client (transaction-manager requests get a bare DONE).
 //
-// tsql.sql (ISNULL, GETDATE, STUFF, LEN, CHARINDEX, text + text) is loaded into the database by the
+// tsql.sql (ISNULL, GETDATE, STUFF, text + text) is loaded into the database by the
 // start script after the schema. The small T-SQL text rewrite is in TSql.cs.
 using System.Net;
 using System.Net.Sockets;
 using System.Numerics;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 using Npgsql;
@@ -48,14 +47,10 @@ static class Program
 {
     public static string PgConn;
 
-    static string SourceDir([CallerFilePath] string p = "") => Path.GetDirectoryName(p);
-
     static void Main(string[] args)
     {
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        string settings = args.Length > 0 ? args[0] : Path.Combine(SourceDir(), "settings.json");
-        if (!File.Exists(settings)) settings = Path.Combine(AppContext.BaseDirectory, "..", "settings.json");
-        var js = JsonDocument.Parse(File.ReadAllText(settings)).RootElement;
+        var js = JsonDocument.Parse(File.ReadAllText(args[0])).RootElement;
         int port = js.GetProperty("Port").GetInt32();
         PgConn = js.GetProperty("Postgres").GetString();
         var listener = new TcpListener(IPAddress.Loopback, port);
@@ -244,10 +239,6 @@ sealed class Session(TcpClient tcp)
         string s => s,
         bool b => b ? "1" : "0",
         DateTime dt => dt.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture),
-        DateTimeOffset dto => dto.ToString("yyyy-MM-dd HH:mm:ss.fffzzz", System.Globalization.CultureInfo.InvariantCulture),
-        double d => d.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
-        float f => f.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
-        byte[] bytes => "\\x" + Convert.ToHexString(bytes),
         IFormattable f => f.ToString(null, System.Globalization.CultureInfo.InvariantCulture),
         _ => v.ToString(),
     };
@@ -271,7 +262,6 @@ sealed class Session(TcpClient tcp)
                 : t == typeof(double) || t == typeof(float) ? Col.Float
                 : t == typeof(bool) ? Col.Bit
                 : t == typeof(DateTime) || t == typeof(DateOnly) || t == typeof(DateTimeOffset) ? Col.DateTime
-                : t == typeof(byte[]) ? Col.VarBinaryMax
                 : Col.NVarChar;
         }
         var rows = new List<object[]>();
@@ -413,23 +403,12 @@ sealed class Session(TcpClient tcp)
         byte t = r.U8();
         switch (t)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24: // INTN BITN FLTN MONEYN DATETIMN GUID
+            case 0x26: case 0x68: case 0x6F: // INTN BITN DATETIMN
             {
                 r.U8();
                 int n = r.U8();
                 return n == 0 ? null : Fixed(t, r.Bytes(n));
             }
-            case 0x30: return r.U8();
-            case 0x34: return (short)r.U16();
-            case 0x38: return r.I32();
-            case 0x7F: return (long)r.U64();
-            case 0x32: return Fixed(0x68, r.Bytes(1));
-            case 0x3B: return Fixed(0x6D, r.Bytes(4));
-            case 0x3E: return Fixed(0x6D, r.Bytes(8));
-            case 0x3D: return Fixed(0x6F, r.Bytes(8));
-            case 0x3A: return Fixed(0x6F, r.Bytes(4));
-            case 0x3C: return Fixed(0x6E, r.Bytes(8));
-            case 0x7A: return Fixed(0x6E, r.Bytes(4));
             case 0x6A: case 0x6C: // DECIMALN NUMERICN
             {
                 r.U8(); r.U8();
@@ -441,57 +420,14 @@ sealed class Session(TcpClient tcp)
                 if (scale > 0) s = s[..^scale] + "." + s[^scale..];
                 return decimal.TryParse((pos ? "" : "-") + s, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : (pos ? "" : "-") + s;
             }
-            case 0x28: // DATEN
-            {
-                int n = r.U8();
-                if (n == 0) return null;
-                var b = r.Bytes(3);
-                return new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16);
-            }
-            case 0x29: case 0x2A: case 0x2B: // TIMEN DATETIME2N DATETIMEOFFSETN
-            {
-                int scale = r.U8(), n = r.U8();
-                if (n == 0) return null;
-                var b = r.Bytes(n);
-                int tl = n - (t == 0x2A ? 3 : t == 0x2B ? 5 : 0);
-                long units = 0;
-                for (int i = tl - 1; i >= 0; i--) units = units << 8 | b[i];
-                var time = TimeSpan.FromTicks(units * (long)Math.Pow(10, 7 - scale));
-                if (t == 0x29) return time.ToString();
-                var dt = new DateTime(1, 1, 1).AddDays(b[tl] | b[tl + 1] << 8 | b[tl + 2] << 16) + time;
-                if (t == 0x2B) dt = dt.AddMinutes((short)(b[tl + 3] | b[tl + 4] << 8));
-                return dt;
-            }
-            case 0xE7: case 0xA7: case 0xAF: case 0xEF: // NVARCHAR VARCHAR CHAR NCHAR
+            case 0xE7: case 0xA7: // NVARCHAR VARCHAR
             {
                 ushort max = r.U16();
                 r.Bytes(5);
                 byte[] b;
                 if (max == 0xFFFF) b = r.Plp();
                 else { ushort n = r.U16(); b = n == 0xFFFF ? null : r.Bytes(n); }
-                return b == null ? null : (t is 0xE7 or 0xEF ? Encoding.Unicode.GetString(b) : Ansi.GetString(b));
-            }
-            case 0xA5: case 0xAD: // VARBINARY BINARY
-            {
-                ushort max = r.U16();
-                if (max == 0xFFFF) return r.Plp();
-                ushort n = r.U16();
-                return n == 0xFFFF ? null : r.Bytes(n);
-            }
-            case 0x23: case 0x63: case 0x22: // TEXT NTEXT IMAGE
-            {
-                r.I32();
-                if (t != 0x22) r.Bytes(5);
-                int n = r.I32();
-                if (n < 0) return null;
-                var b = r.Bytes(n);
-                return t == 0x22 ? b : t == 0x63 ? Encoding.Unicode.GetString(b) : Ansi.GetString(b);
-            }
-            case 0xF1: // XML
-            {
-                if (r.U8() == 1) { r.BVarChar(); r.BVarChar(); r.UsVarChar(); }
-                var b = r.Plp();
-                return b == null ? null : Encoding.Unicode.GetString(b).TrimStart('\uFEFF');
+                return b == null ? null : (t == 0xE7 ? Encoding.Unicode.GetString(b) : Ansi.GetString(b));
             }
             default: throw new NotSupportedException($"TDS parameter type 0x{t:X2} is not supported by the stand-in");
         }
@@ -501,15 +437,10 @@ sealed class Session(TcpClient tcp)
     {
         switch (t)
         {
-            case 0x26: return b.Length switch { 1 => (object)b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) };
+            case 0x26: return b.Length == 4 ? BitConverter.ToInt32(b) : BitConverter.ToInt64(b);
             case 0x68: return b[0] != 0;
-            case 0x6D: return b.Length == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
-            case 0x6E: return b.Length == 4 ? BitConverter.ToInt32(b) / 10000m : ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m;
-            case 0x24: return new Guid(b);
             default: // DATETIMN
-                var d0 = new DateTime(1900, 1, 1);
-                if (b.Length == 4) return d0.AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2));
-                return d0.AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) * 10 / 3.0));
+                return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) * 10 / 3.0));
         }
     }
 }

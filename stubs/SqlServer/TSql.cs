@@ -1,8 +1,7 @@
 // Stand-in for Microsoft SQL Server (not the real thing): the small text rewrite that lets the
 // T-SQL the project's code sends run on PostgreSQL. Not a T-SQL translator: it only handles
-// [bracketed] names, a dbo. prefix, TOP n, CONVERT(type, expr[, style]), CAST(x AS datetime/nvarchar), splitting a
-// batch on ';' and @name parameters. ISNULL, GETDATE, STUFF, LEN and text + text come from tsql.sql.
-using System.Text;
+// TOP n, CONVERT(varchar, date[, style]), splitting a batch on ';' and @name parameters. ISNULL,
+// GETDATE, STUFF and text + text come from tsql.sql.
 using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn;
@@ -54,41 +53,9 @@ static class TSql
 
     public static string Rewrite(string sql)
     {
-        sql = Brackets(sql);
         sql = Converts(sql);
         sql = Tops(sql);
-        sql = ReplaceCode(sql, @"\bas\s+datetime2?\b|\bas\s+smalldatetime\b", _ => "as timestamp");
-        sql = ReplaceCode(sql, @"\bas\s+n(varchar|char)\b", x => "as " + x.Groups[1].Value);
-        sql = ReplaceCode(sql, @"\bdbo\.", _ => "");
         return sql;
-    }
-
-    // Regex replace applied only where the match starts in code.
-    static string ReplaceCode(string sql, string pattern, MatchEvaluator ev)
-    {
-        var m = CodeMask(sql);
-        return Regex.Replace(sql, pattern, x => m[x.Index] ? ev(x) : x.Value, RegexOptions.IgnoreCase);
-    }
-
-    static string Brackets(string sql)
-    {
-        var m = CodeMask(sql);
-        var sb = new StringBuilder();
-        for (int i = 0; i < sql.Length; i++)
-        {
-            if (sql[i] == '[' && m[i])
-            {
-                int j = sql.IndexOf(']', i + 1);
-                if (j > i)
-                {
-                    var name = sql[(i + 1)..j];
-                    sb.Append(Regex.IsMatch(name, @"^[A-Za-z_][A-Za-z0-9_$#@]*$") ? name : "\"" + name.Replace("\"", "\"\"") + "\"");
-                    i = j; continue;
-                }
-            }
-            sb.Append(sql[i]);
-        }
-        return sb.ToString();
     }
 
     // Index just past the parenthesis that closes the scope starting at 'from' (an unmatched ')'),
@@ -122,13 +89,10 @@ static class TSql
         }
     }
 
+    // The styles the pages' SQL uses (100 is written out in Converts).
     static readonly Dictionary<int, string> DateStyles = new()
     {
-        [1] = "MM/DD/YY", [101] = "MM/DD/YYYY", [3] = "DD/MM/YY", [103] = "DD/MM/YYYY", [104] = "DD.MM.YYYY",
-        [5] = "DD-MM-YY", [105] = "DD-MM-YYYY", [106] = "DD Mon YYYY", [107] = "Mon DD, YYYY", [108] = "HH24:MI:SS",
-        [110] = "MM-DD-YYYY", [111] = "YYYY/MM/DD", [112] = "YYYYMMDD", [13] = "DD Mon YYYY HH24:MI:SS:MS",
-        [113] = "DD Mon YYYY HH24:MI:SS:MS", [20] = "YYYY-MM-DD HH24:MI:SS", [120] = "YYYY-MM-DD HH24:MI:SS",
-        [21] = "YYYY-MM-DD HH24:MI:SS.MS", [121] = "YYYY-MM-DD HH24:MI:SS.MS", [126] = "YYYY-MM-DD\"T\"HH24:MI:SS.MS",
+        [105] = "DD-MM-YYYY", [106] = "DD Mon YYYY", [113] = "DD Mon YYYY HH24:MI:SS:MS", [121] = "YYYY-MM-DD HH24:MI:SS.MS",
     };
 
     static string MapType(string t)
@@ -136,15 +100,10 @@ static class TSql
         t = Regex.Replace(t.Trim().ToLowerInvariant(), @"\s+", "");
         var m = Regex.Match(t, @"^(n?varchar|n?char)(\((\d+|max)\))?$");
         if (m.Success) return m.Groups[3].Success && m.Groups[3].Value != "max" ? "varchar(" + m.Groups[3].Value + ")" : "varchar";
-        if (t is "datetime" or "datetime2" or "smalldatetime") return "timestamp";
-        if (t == "tinyint") return "smallint";
-        if (t == "money") return "numeric(19,4)";
-        if (t == "bit") return "boolean";
-        if (t == "float") return "float8";
         return t;
     }
 
-    // CONVERT(type, expr[, style]) => to_char / to_timestamp / cast.
+    // CONVERT(type, expr[, style]) => to_char / cast.
     static string Converts(string sql)
     {
         var re = new Regex(@"\bconvert\s*\(", RegexOptions.IgnoreCase);
@@ -179,8 +138,6 @@ static class TSql
                 rep = $"(to_char(({expr})::timestamp,'{f}'))";
                 if (type != "varchar") rep += "::" + type;
             }
-            else if ((type == "timestamp" || type == "date") && DateStyles.TryGetValue(style, out var f2))
-                rep = $"(to_timestamp(({expr})::text,'{f2}')::{type})";
             else
                 rep = $"cast(({expr}) as {type})";
             sql = sql[..last.Index] + rep + sql[(close + 1)..];

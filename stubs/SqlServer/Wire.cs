@@ -9,7 +9,7 @@ namespace SqlServerStandIn;
 
 static class Pkt
 {
-    public const byte SqlBatch = 1, Rpc = 3, Reply = 4, Attention = 6, TransMgr = 14, Login7 = 16, PreLogin = 18;
+    public const byte SqlBatch = 1, Rpc = 3, Reply = 4, Attention = 6, Login7 = 16, PreLogin = 18;
 }
 
 // Reads whole messages (one or more packets up to the EOM bit) and writes replies split into
@@ -82,10 +82,9 @@ sealed class In(byte[] b, int pos = 0)
     public byte[] Bytes(int n) { var r = new byte[n]; Buffer.BlockCopy(b, Pos, r, 0, n); Pos += n; return r; }
     public string Ucs2(int chars) { var v = Encoding.Unicode.GetString(b, Pos, chars * 2); Pos += chars * 2; return v; }
     public string BVarChar() => Ucs2(U8());
-    public string UsVarChar() => Ucs2(U16());
     public void SkipAllHeaders() { int total = BitConverter.ToInt32(b, Pos); Pos += total; }
 
-    // Partially length-prefixed value (varchar(max), nvarchar(max), varbinary(max), xml); null => null.
+    // Partially length-prefixed value (varchar(max), nvarchar(max)); null => null.
     public byte[] Plp()
     {
         ulong total = U64();
@@ -102,7 +101,7 @@ sealed class In(byte[] b, int pos = 0)
 }
 
 // Kinds of column the stand-in sends in COLMETADATA.
-enum Col { NVarChar, NVarCharMax, Int, BigInt, Decimal, Float, Bit, DateTime, VarBinaryMax }
+enum Col { NVarChar, NVarCharMax, Int, BigInt, Decimal, Float, Bit, DateTime }
 
 // Token stream writer.
 sealed class Out
@@ -120,7 +119,6 @@ sealed class Out
     public void U8(byte v) => w.Write(v);
     public void U16(ushort v) => w.Write(v);
     public void I32(int v) => w.Write(v);
-    public void Raw(byte[] v) => w.Write(v);
     public void BVarChar(string s) { s ??= ""; if (s.Length > 255) s = s[..255]; w.Write((byte)s.Length); w.Write(Encoding.Unicode.GetBytes(s)); }
     public void UsVarChar(string s) { s ??= ""; if (s.Length > 65535) s = s[..65535]; w.Write((ushort)s.Length); w.Write(Encoding.Unicode.GetBytes(s)); }
 
@@ -193,7 +191,6 @@ sealed class Out
                 case Col.Float: w.Write((byte)0x6D); w.Write((byte)8); break;
                 case Col.Bit: w.Write((byte)0x68); w.Write((byte)1); break;
                 case Col.DateTime: w.Write((byte)0x6F); w.Write((byte)8); break;
-                case Col.VarBinaryMax: w.Write((byte)0xA5); w.Write((ushort)0xFFFF); break;
             }
             BVarChar(names[i]);
         }
@@ -213,9 +210,8 @@ sealed class Out
                 if (isNull) { w.Write((ushort)0xFFFF); break; }
                 var sb = Encoding.Unicode.GetBytes((string)v); w.Write((ushort)sb.Length); w.Write(sb); break;
             case Col.NVarCharMax:
-            case Col.VarBinaryMax:
                 if (isNull) { w.Write(ulong.MaxValue); break; }
-                var pb = k == Col.VarBinaryMax ? (byte[])v : Encoding.Unicode.GetBytes((string)v);
+                var pb = Encoding.Unicode.GetBytes((string)v);
                 w.Write((ulong)pb.Length);
                 if (pb.Length > 0) { w.Write(pb.Length); w.Write(pb); }
                 w.Write(0); break;

@@ -1,7 +1,6 @@
 -- Stand-in for Microsoft SQL Server (not the real thing): the few T-SQL functions and the text "+"
 -- operator that the project's SQL text uses, made on PostgreSQL. Safe to run more than once.
--- The start script loads it after the schema; the stand-in also runs it itself the first time it
--- opens a database where stuff() does not exist yet.
+-- The start script loads it after the schema.
 
 -- ISNULL(a, b): anycompatible so that e.g. isnull(varchar_expr, text_expr) or isnull(int, numeric) resolve.
 create or replace function isnull(anycompatible, anycompatible) returns anycompatible
@@ -15,13 +14,6 @@ create or replace function stuff(text, integer, integer, text) returns text
   language sql immutable as $$
   select case when $1 is null or $2 < 1 or $2 > length($1) + 1 or $3 < 0 then null
               else overlay($1 placing coalesce($4, '') from $2 for $3) end $$;
-
--- LEN ignores trailing blanks
-create or replace function len(text) returns integer
-  language sql immutable as $$ select length(rtrim($1)) $$;
-
-create or replace function charindex(text, text) returns integer
-  language sql immutable as $$ select strpos($2, $1) $$;
 
 -- string + string (varchar and char operands reach it through their implicit cast to text)
 create or replace function tsql_text_plus(text, text) returns text
