@@ -32,8 +32,6 @@ insert into Master_Settlements (Settlements_Number, Settlements_TypeSuffix, Sett
     ('2026240', 'N', 1, '2026-12-10', '2026-12-11', '2026-12-10'),
     ('2026240', 'D', 4, '2026-12-10', '2026-12-11', '2026-12-10');
 
-insert into Config_globalSettings values ('GS_DEBUGSTATE', null, '0'), ('GS_Dormancy', null, '180');
-
 insert into tbl_master_country values (1, 'India'), (2, 'United Kingdom');
 insert into tbl_master_state values (1, 'Maharashtra', 1), (2, 'West Bengal', 1), (3, 'England', 2);
 insert into tbl_master_city values (1, 'Mumbai', 1), (2, 'Pune', 1), (3, 'Kolkata', 2), (4, 'London', 3);
