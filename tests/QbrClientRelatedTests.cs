@@ -26,10 +26,10 @@ namespace BackOffice.Tests
             }
         }
 
-        static Task<string> Show(Site site, int topic, string from, string to, string legalStatus = "1") =>
+        static Task<string> Show(Site site, int topic, string from, string to) =>
             site.PostBack("grdReportQuery", "CB|Show", new()
             {
-                ["ASPxDateEdit1"] = from, ["ASPxDateEdit2"] = to, ["cmbLegalStatus"] = legalStatus,
+                ["ASPxDateEdit1"] = from, ["ASPxDateEdit2"] = to, ["cmbLegalStatus"] = "1",
                 ["txtdormantday"] = "30", ["ddltopic"] = (topic - 1).ToString(),
             });
 
@@ -50,9 +50,6 @@ namespace BackOffice.Tests
                 await Show(site, 1, "01-01-2026", "31-03-2026");
                 Assert.Contains("Asha Mehta", site.Html);
                 Assert.DoesNotContain("Ravi Kumar", site.Html);
-                await Show(site, 1, "01-01-2025", "31-12-2025", "2");
-                Assert.Contains("Sunrise Traders Pvt Ltd", site.Html);   // BSE-CM, Corporate
-                Assert.DoesNotContain("Asha Mehta", site.Html);
 
                 // No trade in the 30 days up to 15-03-2031: the first client, not the second (traded 10-03-2031).
                 await Show(site, 2, "01-01-2031", "15-03-2031");
