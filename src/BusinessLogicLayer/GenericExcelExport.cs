@@ -15,11 +15,11 @@ namespace BusinessLogicLayer
         public void ExportToExcel(string[] columnTypes, string[] widths, string[] aligns, DataTable table, string physicalFolder,
             string excelVersion, string fileName, string[] headerLines, string[] footer)
         {
-            var rows = new StringBuilder();
+            StringBuilder rows = new StringBuilder();
             int rowNumber = 0;
             foreach (string line in headerLines ?? new string[0])
                 rows.Append(Row(++rowNumber, new object[] { line }));
-            var captions = new object[table.Columns.Count];
+            object[] captions = new object[table.Columns.Count];
             for (int i = 0; i < captions.Length; i++) captions[i] = table.Columns[i].ColumnName;
             rows.Append(Row(++rowNumber, captions));
             foreach (DataRow row in table.Rows)
@@ -55,7 +55,7 @@ namespace BusinessLogicLayer
 
         static string Row(int number, object[] values)
         {
-            var row = new StringBuilder("<row r=\"" + number + "\">");
+            StringBuilder row = new StringBuilder("<row r=\"" + number + "\">");
             foreach (object value in values)
             {
                 if (value is int || value is long || value is decimal || value is double || value is short)
@@ -68,7 +68,7 @@ namespace BusinessLogicLayer
 
         static void Part(ZipArchive zip, string name, string xml)
         {
-            using (var writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
+            using (StreamWriter writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
                 writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml);
         }
     }

@@ -28,8 +28,16 @@ namespace BusinessLogicLayer
                 {
                     object value = values[i];
                     SqlDbType type = SqlDbType.VarChar;
-                    if (types[i] == "I") { type = SqlDbType.Int; value = values[i] == null ? (object)DBNull.Value : Convert.ToInt32(values[i]); }
-                    else if (types[i] == "D") { type = SqlDbType.DateTime; value = values[i] == null ? (object)DBNull.Value : Convert.ToDateTime(values[i]); }
+                    if (types[i] == "I")
+                    {
+                        type = SqlDbType.Int;
+                        value = values[i] == null ? (object)DBNull.Value : Convert.ToInt32(values[i]);
+                    }
+                    else if (types[i] == "D")
+                    {
+                        type = SqlDbType.DateTime;
+                        value = values[i] == null ? (object)DBNull.Value : Convert.ToDateTime(values[i]);
+                    }
                     command.Parameters.Add("@" + names[i].TrimStart('@'), type).Value = value ?? DBNull.Value;
                 }
                 new SqlDataAdapter(command).Fill(data);
