@@ -41,6 +41,9 @@ namespace BackOffice.Tests
             Assert.DoesNotContain($">{b + 3}<", site.Html);   // another date
 
             string box = Regex.Match(site.Html, "name=\"([^\"]*chb1)\"").Groups[1].Value;
+            await site.Post(new() { ["txtreason"] = "none ticked", ["cmdcancel"] = "Cancel batches" });
+            Assert.Equal("Select the batches to cancel", site.Alert());
+            Assert.Contains($">{b + 1}<", site.Html);
             var cancel = new Dictionary<string, string> { [box] = "on", ["txtreason"] = "wrong ISIN", ["cmdcancel"] = "Cancel batches" };
             if (dp == "NSDL")
             {

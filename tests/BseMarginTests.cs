@@ -34,6 +34,16 @@ namespace BackOffice.Tests
         }
 
         [Fact]
+        public async Task AFileTheImportRejectsShowsTheErrorAndLeavesNoCopy()
+        {
+            Db.Execute("delete from Trans_MarginBSECOMM where MarginBSECOMM_Date = '2031-01-18'");
+            var site = await Import("18-01-2031,GOLDM05FEB2031,6.5,1\r\n32-01-2031,SILVERM28FEB2031,7.25,1.5\r\n");
+            Assert.Contains("out of range", site.Alert());
+            Assert.Empty(Uploads.Left("bsecomm_margin.csv"));
+            Assert.Equal(0L, Rates("2031-01-18"));
+        }
+
+        [Fact]
         public async Task AnEmptyFileGivesTheBlankFileAlertAndStoresNothing()
         {
             object before = Db.Scalar("select count(*) from Trans_MarginBSECOMM");

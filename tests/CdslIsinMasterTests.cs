@@ -24,6 +24,7 @@ namespace BackOffice.Tests
 
             await Import(site, "isin_a.txt", file, false);
             Assert.Contains("File isin_a.txt Successfully Updated", site.Html);
+            Assert.Empty(Uploads.Left("isin_a.txt"));
             Assert.Equal(2L, Count(isins));
             Assert.Equal(0L, Count("INTEST000173"));
 
@@ -34,6 +35,19 @@ namespace BackOffice.Tests
             Assert.Contains("File isin_b.txt Successfully Updated", site.Html);
             Assert.Equal(3L, Count(isins));
             Assert.Equal("ALPHA NEW LTD", Db.Scalar("select CDSLISIN_Name from Master_CDSLISIN where CDSLISIN_Number = 'INTEST000171'"));
+        }
+
+        [Fact]
+        public async Task AnUploadAfterTheSessionEndedGoesToSignInAndStoresNothing()
+        {
+            Db.Execute("delete from Master_CDSLISIN where CDSLISIN_Number = 'INTEST000175'");
+            var site = await Site.SignIn("CDSL");
+            await site.Get("management/cdslISINMaster.aspx");
+            site.EndSession();
+            await site.Post(new() { ["BtnSave"] = "Import" }, ("OFDSelectFile", "isin_late.txt", Encoding.ASCII.GetBytes("INTEST000175,EPSILON LTD,EQUITY,ACTIVE,10\r\n")));
+            Assert.EndsWith("/Login.aspx", site.Url.AbsolutePath);
+            Assert.Empty(Uploads.Left("isin_late.txt"));
+            Assert.Equal(0L, Count("INTEST000175"));
         }
 
         [Fact]

@@ -55,6 +55,18 @@ namespace BackOffice.Tests
         }
 
         [Fact]
+        public async Task ABhavcopyTheImportRejectsShowsTheErrorAndLeavesNoCopy()
+        {
+            var site = await Site.SignIn("NSE-CM");
+            await site.Get("management/Closingrateiframe.aspx");
+            await Choose(site, "1");
+            await Import(site, "cm11AUG2031bhav.aspx", Bhavcopy(105.50m).Replace("08-AUG-2031", "11-AUG-2031").Replace("205.25", "n/a"));
+            Assert.Contains("Error importing. Please try again", site.Html);
+            Assert.Empty(Uploads.Left("cm11AUG2031bhav.aspx"));
+            Assert.Equal(0, Count("2031-08-11"));
+        }
+
+        [Fact]
         public async Task ANavFileStoresItsNavs()
         {
             Db.Execute("delete from Trans_DailyNAV where DailyNAV_Date = '2031-08-09'");

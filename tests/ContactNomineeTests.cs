@@ -94,6 +94,10 @@ namespace BackOffice.Tests
             await viewer.Post(new() { ["txtNomenee1"] = "Arun Kumar", ["txtShareNominee1"] = "100", ["btnSave"] = "Save" });
             Assert.Equal("You have no Rights to Save.", viewer.Alert());
             Assert.Null(Stored(contact, "Nominee_Name1"));
+
+            viewer.EndSession();
+            await viewer.Post(new() { ["btnSave"] = "Save" });
+            Assert.EndsWith("/Login.aspx", viewer.Url.AbsolutePath);
         }
 
         [Fact]

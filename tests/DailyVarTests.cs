@@ -38,6 +38,7 @@ namespace BackOffice.Tests
 
             await Import(site, "VARFILE.DAT", VarFile("22072031", 10.25m));
             Assert.Contains("Error importing. Please try again", site.Html);
+            Assert.Empty(Uploads.Left("VARFILE.DAT"));
             Assert.Equal(0, Rows("2031-07-22"));
         }
 

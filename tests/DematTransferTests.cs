@@ -65,8 +65,15 @@ namespace BackOffice.Tests
 
             await site.PostBack("DetailsGrid", "CB|Cancel");
             Assert.Equal(0, Rows(site.Html));
+            await site.PostBack("DetailsGrid", "CB|Save");
+            Assert.Contains("\"cpsavemsg\"]=\"No data exists\"", site.Html);
             await site.Post(new() { ["btnSave"] = "Show" });
             Assert.Equal(0, Rows(site.Html));   // Show lists the entered requests: none are left
+
+            site.EndSession();
+            await site.Get("management/Cdsl_Demat_Transfer.aspx");
+            Assert.True(site.Response.IsSuccessStatusCode);
+            Assert.Contains("<script>SignOff();</script>", site.Html);
         }
     }
 }

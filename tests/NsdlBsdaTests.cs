@@ -10,7 +10,7 @@ namespace BackOffice.Tests
     public class NsdlBsdaTests
     {
         // The file names two accounts this test makes (flagged N) and one the master does not hold.
-        static async Task<Site> Import(string segment, string dp, string fileName)
+        static async Task<Site> Import(string segment, string dp, string fileName, string flag = "Y")
         {
             Db.Execute("delete from Master_NsdlClients where NsdlClients_BenAccountID in ('80000081', '80000082')");
             Db.Execute("delete from Master_CDSLClients where CdslClients_BenAccountNumber in ('80000081', '80000082')");
@@ -19,7 +19,7 @@ namespace BackOffice.Tests
                 + " ('12088800', '80000081', '1208880080000081', 'N'), ('12088800', '80000082', '1208880080000082', 'N')");
             var site = await Site.SignIn(segment);
             await site.Get("management/NSDLBSDA.aspx");
-            string file = dp + ",80000081,Y\r\n" + dp + ",80000082,Y\r\n" + dp + ",80000089,Y\r\n";
+            string file = dp + ",80000081," + flag + "\r\n" + dp + ",80000082,Y\r\n" + dp + ",80000089,Y\r\n";
             await site.Post(new() { ["BtnSave"] = "Import" }, ("OFDSelectFile", fileName, Encoding.ASCII.GetBytes(file)));
             return site;
         }
@@ -42,6 +42,22 @@ namespace BackOffice.Tests
             Assert.Equal("2 Accounts Updated Successfully", site.Alert());
             Assert.Equal(2L, Db.Scalar("select count(*) from Master_CDSLClients where CdslClients_BenAccountNumber in ('80000081', '80000082') and CdslClients_BSDA = 'Y'"));
             Assert.Equal(0L, Db.Scalar("select count(*) from Master_NsdlClients where NsdlClients_BenAccountID in ('80000081', '80000082') and NsdlClients_BSDA = 'Y'"));
+        }
+
+        [Fact]
+        public async Task AnUploadAfterTheSessionEndedGoesToSignInAndAFileTheImportRejectsIsReportedAndRemoved()
+        {
+            var site = await Site.SignIn("NSDL");
+            await site.Get("management/NSDLBSDA.aspx");
+            site.EndSession();
+            await site.Post(new() { ["BtnSave"] = "Import" }, ("OFDSelectFile", "bsda_late.aspx", Encoding.ASCII.GetBytes("IN300999,80000081,Y\r\n")));
+            Assert.EndsWith("/Login.aspx", site.Url.AbsolutePath);
+            Assert.Empty(Uploads.Left("bsda_late.aspx"));
+
+            // "Yes" where the flag takes one letter: the procedure fails.
+            site = await Import("NSDL", "IN300999", "bsda_yes.csv", "Yes");
+            Assert.Contains("value too long", site.Alert());
+            Assert.Empty(Uploads.Left("bsda_yes.csv"));
         }
 
         [Fact]

@@ -92,9 +92,20 @@ namespace BackOffice.Tests
                 Assert.Equal(31, Regex.Matches(sheet, "QBR Bulk \\d+").Count);
                 Assert.Contains("Clients registered between the dates", sheet);
 
+                // A later query of a few rows leaves nothing for the Excel export to send.
+                await site.Get(Page);
+                await Show(site, 1, "03-02-2002", "03-02-2002");
+                await site.Post(new() { ["btnExport"] = "Excel" });
+                Assert.Null(site.Response.Content.Headers.ContentDisposition);
+
                 await site.Get(Page);
                 await site.Post(new() { ["__CALLBACKID"] = "__Page", ["__CALLBACKPARAM"] = "Branch~a;1,b;2" });
                 Assert.EndsWith("Branch~'a','b'", site.Html);
+
+                await site.Get(Page);
+                site.EndSession();
+                await Show(site, 1, "02-02-2002", "02-02-2002");
+                Assert.EndsWith("/Login.aspx", site.Url.AbsolutePath);
             }
             finally { Clients("QBX", "", 0, null); }
         }

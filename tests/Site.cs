@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -15,7 +16,9 @@ namespace BackOffice.Tests
     public class Site
     {
         public const string Root = "http://127.0.0.1:8088/";
-        readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Root) };
+        readonly CookieContainer cookies = new CookieContainer();
+        readonly HttpClient client;
+        public Site() { client = new HttpClient(new HttpClientHandler { CookieContainer = cookies }) { BaseAddress = new Uri(Root) }; }
         public string Html { get; private set; } = "";
         public Uri Url { get; private set; }
         public HttpResponseMessage Response { get; private set; }
@@ -42,6 +45,12 @@ namespace BackOffice.Tests
             Body = await response.Content.ReadAsByteArrayAsync();
             Html = Encoding.UTF8.GetString(Body);
             return Html;
+        }
+
+        // The session times out: the browser keeps the page it shows, the site no longer knows who it was.
+        public void EndSession()
+        {
+            foreach (Cookie cookie in cookies.GetCookies(new Uri(Root))) cookie.Expired = true;
         }
 
         // The fields a browser would post: hidden and text inputs, checked boxes, selected options.
@@ -134,5 +143,15 @@ namespace BackOffice.Tests
             foreach (var p in parameters) command.Parameters.AddWithValue(p.name, p.value);
             return command.ExecuteNonQuery();
         }
+    }
+
+    // The folders an import copies its upload to: the site's Documents/SaveCSV and the database's SaveCSVsql.
+    public static class Uploads
+    {
+        static readonly string[] Folders = { Path.Combine(AppContext.BaseDirectory, "../../../../src/Documents/SaveCSV"), "/tmp/backoffice-run/SaveCSVsql" };
+
+        // The copies of an upload still on disk, under its name with any extension.
+        public static string[] Left(string name) =>
+            Folders.SelectMany(folder => Directory.GetFiles(folder, Path.GetFileNameWithoutExtension(name) + ".*")).ToArray();
     }
 }

@@ -28,6 +28,19 @@ namespace BackOffice.Tests
             Assert.Equal(0L, Db.Scalar("select count(*) from trans_CustomerTrades where CustomerTrades_TradeNumber = @n", ("n", tradeNo)));
         }
 
+        [Theory]
+        [InlineData("Frm_INRXTRADES.aspx", "TIP-RX")]
+        [InlineData("Frm_INGXTRADES.aspx", "TIP-GX")]
+        public async Task AFileTheProcedureRejectsShowsTheErrorAndLeavesNoCopy(string page, string name)
+        {
+            var site = await Site.SignIn("NSE-CM");
+            await site.Get("management/" + page);
+            byte[] file = Encoding.ASCII.GetBytes(Header + "2023-07-17," + name + ",C001,RELIANCE,B,ten,2500\n");
+            await site.Post(new() { ["ComboChooseFile"] = "1", ["BtnSave"] = "Import" }, ("OFDSelectFile", name + ".csv", file));
+            Assert.Contains("ten", site.Alert());
+            Assert.Empty(Uploads.Left(name + ".csv"));
+        }
+
         [Fact]
         public async Task ThroughTheGalaxyPageOpeningTradesAreStoredAndSummed()
         {

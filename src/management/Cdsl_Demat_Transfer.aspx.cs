@@ -50,7 +50,7 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
 
     public static string ServerVaraible1;
     public static string tran;
-    public static string dpId;
+    public string dpId;
 
 
     private int Counter;
@@ -78,6 +78,7 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
 
 
@@ -430,8 +431,9 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
 
             }
         }
-        catch
+        catch (Exception ex)
         {
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "msg", "alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');", true);
         }
 
 
@@ -667,6 +669,12 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
 
         }
 
+        if (datatemp.Tables.Count == 0)
+        {
+            DetailsGrid.JSProperties["cpsavemsg"] = "No data exists";
+            return;
+        }
+
         datatemp.Tables[0].TableName = "Transaction";
 
 
@@ -699,14 +707,14 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
                     if (sqlConnection.State == ConnectionState.Open)
                         sqlConnection.Close();
 
-                    if (System.IO.File.Exists(Server.MapPath(sn)))
+                    if (numOfRows > 0 && System.IO.File.Exists(Server.MapPath(sn)))
                     {
 
                         if (System.IO.File.Exists(Server.MapPath(sn + "v")))
                         {
                             System.IO.File.Delete(Server.MapPath(sn + "v"));
-                            System.IO.File.Copy(Server.MapPath(sn), Server.MapPath(sn + "v"));
                         }
+                        System.IO.File.Copy(Server.MapPath(sn), Server.MapPath(sn + "v"));
                         System.IO.File.Delete(Server.MapPath(sn));
                     }
 

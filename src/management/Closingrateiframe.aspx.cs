@@ -55,14 +55,22 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string path = string.Empty;
+        String strFilePath = string.Empty;
+        System.IO.FileInfo FICSV = null;
         try
         {
+            if (Session["userid"] == null)
+            {
+                return;
+            }
             string FileWithPath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             FileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            string path = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            path = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            path = System.IO.Path.ChangeExtension(path, ".csv");
             OFDSelectFile.PostedFile.SaveAs(path);
-            System.IO.FileInfo FICSV = new System.IO.FileInfo(path);
-            String strFilePath = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            FICSV = new System.IO.FileInfo(path);
+            strFilePath = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
             System.IO.File.Copy(path, strFilePath, true);
             if (IsValidFile(FICSV))
             {
@@ -123,19 +131,23 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
                     ImportFile(path1);
                     #endregion
                 }
-
-                if (System.IO.File.Exists(path))
-                    System.IO.File.Delete(path);
-                if (System.IO.File.Exists(path1))
-                    System.IO.File.Delete(path1);
-                if (System.IO.File.Exists(strFilePath))
-                    System.IO.File.Delete(strFilePath);
             }
         }
         catch (Exception ex)
         {
             importstatus.Text = ex.Message.ToString() + "<br>";
             importstatus.Text += "Error importing. Please try again";
+        }
+        finally
+        {
+            if (FICSV != null && System.IO.File.Exists(FICSV.FullName))
+                System.IO.File.Delete(FICSV.FullName);
+            if (System.IO.File.Exists(path))
+                System.IO.File.Delete(path);
+            if (System.IO.File.Exists(path1))
+                System.IO.File.Delete(path1);
+            if (System.IO.File.Exists(strFilePath))
+                System.IO.File.Delete(strFilePath);
         }
     }
 
@@ -151,9 +163,9 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
     public void ClearArray()
     {
 
-        Array.Clear(InputName, 0, InputName.Length - 1);
-        Array.Clear(InputType, 0, InputName.Length - 1);
-        Array.Clear(InputValue, 0, InputName.Length - 1);
+        Array.Clear(InputName, 0, InputName.Length);
+        Array.Clear(InputType, 0, InputName.Length);
+        Array.Clear(InputValue, 0, InputName.Length);
     }
     protected void btnYes_Click(object sender, EventArgs e)
     {
@@ -255,7 +267,7 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
     {
         int lineCount = 0;
         string dts = null;
-        strReader = System.IO.File.OpenText(txtFilePath); // Create an instance of StreamReader to read from a file. 
+        using (strReader = System.IO.File.OpenText(txtFilePath)) // Create an instance of StreamReader to read from a file. 
         using (System.IO.StreamReader test = new System.IO.StreamReader(txtFilePath))
         {
             while (test.ReadLine() != null)
@@ -265,10 +277,10 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
                 //Get the date
                 if (lineCount == 6)
                 {
-                    DateTime Dates = Convert.ToDateTime(readline.Substring(64, 11).ToString().Trim());
+                    DateTime Dates = Convert.ToDateTime(readline.Substring(64, 11).ToString().Trim(), System.Globalization.CultureInfo.InvariantCulture);
 
                     
-                        dts = Dates.ToShortDateString();
+                        dts = Dates.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
 
                         string[] spldatestring = dts.Split('/');
@@ -350,6 +362,7 @@ public partial class management_Closingrateiframe : System.Web.UI.Page
         catch (Exception ex)
         {
             lblMessage.Text = ex.Message;
+            throw;
         }
     }
     public bool IsNumeric(string Value)

@@ -48,16 +48,12 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
 
     #region Page_PreInit ... Event
     /// <summary>
-    /// The access check runs only on the first request. Postbacks rely on the outcome of that first
-    /// check.
+    /// The access check runs on every request, postbacks included.
     /// </summary>
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string page = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(page);
-        }
+        string page = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(page);
     }
     #endregion
 
@@ -78,15 +74,15 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
     #region Page_Load ... Event
 
     /// <summary>
-    /// Runs on every request. The Session lookups below throw a NullReferenceException when a key
-    /// is missing, because the SignOff script only runs in the browser and does not stop the server
-    /// code.
+    /// Runs on every request. With nobody signed in it only registers the SignOff script and
+    /// returns, before the Session lookups below.
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
     {
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
 
 
@@ -2103,10 +2099,9 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
             {
                 chkNomineeMinor1.Checked = false;
             }
-            // This stored value means no DOB was set. The comparison uses the text produced by
-            // DateTime.ToString under the server culture, so a different culture stops it matching
-            // and the placeholder date is shown.
-            if (dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB1"].ToString().Trim() != "1/1/1900 12:00:00 AM")
+            // This stored value means no DOB was set. The comparison is of dates, so it holds under
+            // any server culture.
+            if (Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB1"]) != new DateTime(1900, 1, 1))
             {
                 txtNomineeMinorDOB1.Value = Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB1"]);
             }
@@ -2135,7 +2130,7 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
             {
                 chkNomineeMinor2.Checked = false;
             }
-             if (dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB2"].ToString().Trim() != "1/1/1900 12:00:00 AM")
+             if (Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB2"]) != new DateTime(1900, 1, 1))
             {
                 txtNomineeMinorDOB2.Value = Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB2"]);
             }
@@ -2164,7 +2159,7 @@ public partial class management_Contact_Nominee : System.Web.UI.Page, System.Web
             {
                 chkNomineeMinor3.Checked = false;
             }
-            if (dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB3"].ToString().Trim() != "1/1/1900 12:00:00 AM")
+            if (Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB3"]) != new DateTime(1900, 1, 1))
             {
                 txtNomineeMinorDOB3.Value = Convert.ToDateTime(dsNomineeDetail.Tables[0].Rows[0]["Nominee_MinorDOB3"]);
             }

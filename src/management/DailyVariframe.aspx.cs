@@ -25,11 +25,8 @@ public partial class management_DailyVariframe : System.Web.UI.Page
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!(IsPostBack))
-        {
-            string url = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(url);
-        }
+        string url = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(url);
     }
     protected void Page_Load(object sender, System.EventArgs e)
     {
@@ -53,19 +50,21 @@ public partial class management_DailyVariframe : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string path = string.Empty;
+        String strFilePath = string.Empty;
         try
         {
             string FileWithPath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string setpath = "TempTableMarginVar";
             string FileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             hdnFileName.Value = FileName.ToString();
-            string path = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            path = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             path = System.IO.Path.ChangeExtension(path, ".csv");
             OFDSelectFile.PostedFile.SaveAs(path);
 
             Session["userlastsegment"].ToString();
             System.IO.FileInfo FICSV = new System.IO.FileInfo(path);
-            String strFilePath = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            strFilePath = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
             strFilePath = System.IO.Path.ChangeExtension(strFilePath, ".csv");
             System.IO.File.Copy(path, strFilePath, true);
             hdnPath.Value = strFilePath;
@@ -118,24 +117,26 @@ public partial class management_DailyVariframe : System.Web.UI.Page
                     InsertVarData(strFilePath);
                 }
             }
-
-            if (System.IO.File.Exists(path))
-                System.IO.File.Delete(path);
-            if (System.IO.File.Exists(strFilePath))
-                System.IO.File.Delete(strFilePath);
         }
         catch (Exception ex)
         {
             importstatus.Text = ex.Message.ToString() + "<br>";
             importstatus.Text += "Error importing. Please try again";
         }
+        finally
+        {
+            if (System.IO.File.Exists(path))
+                System.IO.File.Delete(path);
+            if (System.IO.File.Exists(strFilePath))
+                System.IO.File.Delete(strFilePath);
+        }
     }
     public void ClearArray()
     {
 
-        Array.Clear(InputName, 0, InputName.Length - 1);
-        Array.Clear(InputType, 0, InputName.Length - 1);
-        Array.Clear(InputValue, 0, InputName.Length - 1);
+        Array.Clear(InputName, 0, InputName.Length);
+        Array.Clear(InputType, 0, InputName.Length);
+        Array.Clear(InputValue, 0, InputName.Length);
 
 
     }

@@ -43,6 +43,7 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
     }
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        String PathServerSql = string.Empty;
         try
         {
             if (Session["userid"] == null || !OFDSelectFile.HasFile)
@@ -53,9 +54,10 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
             string filepath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string name11 = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + name11);
+            UploadPath = System.IO.Path.ChangeExtension(UploadPath, ".csv");
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FileInfo SourceFileInfo = new FileInfo(UploadPath);
-            String PathServerSql = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], name11);
+            PathServerSql = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], name11);
 
             FFIXCSV = new FileInfo(UploadPath);
             string[] P = new string[8];
@@ -123,7 +125,7 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
                     {
                         string fileName = objtest.GetDate().ToString("yyyyMMddHHmmss");
                         string fileLocation = "../ExportFiles/ServerDebugging/Import_Galaxy_Trades" + fileName + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(P, "Import_Galaxy_Trades"), fileLocation, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(P, SpName), fileLocation, false);
                     }
 
                     if (strDeleteImp == "N")
@@ -170,18 +172,22 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
                         }
                     }
                 }
-                if (System.IO.File.Exists(UploadPath))
-                {
-                    System.IO.File.Delete(UploadPath);
-                }
-                if (System.IO.File.Exists(PathServerSql))
-                {
-                    System.IO.File.Delete(PathServerSql);
-                }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript19", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(UploadPath))
+            {
+                System.IO.File.Delete(UploadPath);
+            }
+            if (System.IO.File.Exists(PathServerSql))
+            {
+                System.IO.File.Delete(PathServerSql);
+            }
         }
     }
 }

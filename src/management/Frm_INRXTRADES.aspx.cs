@@ -67,16 +67,21 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
 
     protected void BtnSave_Click(object sender, System.EventArgs e)
     {
+        string lTributBatchReturn = string.Empty;
         try
         {
-
+            if (Session["userid"] == null || !OFDSelectFile.HasFile)
+            {
+                return;
+            }
             string lNewfilename = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string lFullfilePath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string lFileEXH = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + lFileEXH);
+            UploadPath = System.IO.Path.ChangeExtension(UploadPath, ".csv");
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FFIXCSV = new FileInfo(UploadPath);
-            string lTributBatchReturn = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], lFileEXH);
+            lTributBatchReturn = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], lFileEXH);
 
             string[] ParameterArray = new string[8];
             string ProcedureName = string.Empty;
@@ -154,7 +159,7 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
                     {
                         string ddTime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string path = "../ExportFiles/ServerDebugging/Import_RJOBrien_Trades" + ddTime + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ParameterArray, "Import_RJOBrien_Trades"), path, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(ParameterArray, ProcedureName), path, false);
                     }
 
                     if (strCheckDelete == "N")
@@ -202,18 +207,22 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
                     
                 }
                 #endregion
-                if (System.IO.File.Exists(UploadPath))
-                {
-                    System.IO.File.Delete(UploadPath);
-                }
-                if (System.IO.File.Exists(lTributBatchReturn))
-                {
-                    System.IO.File.Delete(lTributBatchReturn);
-                }
             }
         }
         catch (Exception Ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(GetType(), "JScript19", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(Ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(UploadPath))
+            {
+                System.IO.File.Delete(UploadPath);
+            }
+            if (System.IO.File.Exists(lTributBatchReturn))
+            {
+                System.IO.File.Delete(lTributBatchReturn);
+            }
         }
     }
    

@@ -52,10 +52,10 @@ public partial class management_Master_IFS : System.Web.UI.Page, System.Web.Sess
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
+        string URLpagename = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(URLpagename);
         if (!IsPostBack)
         {
-            string URLpagename = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(URLpagename);
             string CustomerCode = string.Empty;
             if (System.Configuration.ConfigurationManager.AppSettings["CustomerCode"] != null)
             {
@@ -167,15 +167,17 @@ public partial class management_Master_IFS : System.Web.UI.Page, System.Web.Sess
         if (strsplit[0].ToString() == "Delete")
         { 
             string strConnDetails = System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"];
-            System.Data.SqlClient.SqlConnection Conn = new System.Data.SqlClient.SqlConnection(strConnDetails);
-            Conn.Open();
-            System.Data.SqlClient.SqlCommand Cmd = new System.Data.SqlClient.SqlCommand("PRC_IFSINSERTUPDATEFETCHDELETE", Conn);
-            Cmd.CommandType = System.Data.CommandType.StoredProcedure;
-            Cmd.Parameters.AddWithValue("@Action", "DeleteIFS");
-            Cmd.Parameters.AddWithValue("@IFS_ID", e.Parameters.Split('~')[1].ToString());
-            Cmd.Parameters.AddWithValue("@USERID", HttpContext.Current.Session["userid"]);
-            Cmd.ExecuteNonQuery();
-            Conn.Close();
+            using (System.Data.SqlClient.SqlConnection Conn = new System.Data.SqlClient.SqlConnection(strConnDetails))
+            {
+                Conn.Open();
+                System.Data.SqlClient.SqlCommand Cmd = new System.Data.SqlClient.SqlCommand("PRC_IFSINSERTUPDATEFETCHDELETE", Conn);
+                Cmd.CommandType = System.Data.CommandType.StoredProcedure;
+                Cmd.Parameters.AddWithValue("@Action", "DeleteIFS");
+                Cmd.Parameters.AddWithValue("@IFS_ID", e.Parameters.Split('~')[1].ToString());
+                Cmd.Parameters.AddWithValue("@USERID", HttpContext.Current.Session["userid"]);
+                Cmd.ExecuteNonQuery();
+                Conn.Close();
+            }
             IFSGrid.DataBind();
         }
     }

@@ -13,14 +13,14 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
 
     #region "Variables"
 
-    static string path;
-    static string path1;
-    static string FileName;
-    static string s;
-    static string pathHolding;
-    static string pathRemat;
-    static string time;
-    static string cannotParse;
+    string path;
+    string path1;
+    string FileName;
+    string s;
+    string pathHolding;
+    string pathRemat;
+    string time;
+    string cannotParse;
     FileInfo FIICXCSV;
     string TableName;
     string t1;
@@ -47,11 +47,8 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
     protected void Page_PreInit(object sender, EventArgs e)
     {
        
-        if (!IsPostBack)
-        {
-            string OpPathPageFullUrl = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(OpPathPageFullUrl);
-        }
+        string OpPathPageFullUrl = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(OpPathPageFullUrl);
 
     }
     protected void Page_Load(object sender, EventArgs e)
@@ -72,6 +69,7 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
     }
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string strFileName = string.Empty;
         try
         {
             //Check that the selected file is not empty.
@@ -87,9 +85,9 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
                 TransctionDescription objTransctionDescription = new TransctionDescription();
 
                 FilePath = Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                FileName = Path.GetFileName(FilePath);
+                FileName = Path.ChangeExtension(Path.GetFileName(FilePath), ".csv");
                 hdfname.Value = FileName;
-                string strFileName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                strFileName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(strFileName);
                 string DestPath = strFileName;
 
@@ -126,16 +124,6 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
 
                 SQLProcedures.SelectProcedureArr("[Import_Margin_BSECOMM]", InputName, InputType, InputValue);
 
-                if (System.IO.File.Exists(strFileName))
-                {
-                    //Delete  CSV File
-                    System.IO.File.Delete(strFileName);
-                }
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
-
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Margin File Imported Successfully!');</script>");
 
             }
@@ -148,16 +136,31 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
 
 
         }
-        catch (Exception ex) { }
+        catch (Exception ex)
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(strFileName))
+            {
+                //Delete  CSV File
+                System.IO.File.Delete(strFileName);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
+        }
 
     }
     #endregion
     #region "Other Functions"
     public void ClearArray()
     {
-        System.Array.Clear(InputName, 0, (InputName.Length - 1));
-        System.Array.Clear(InputType, 0, (InputType.Length - 1));
-        System.Array.Clear(InputValue, 0, (InputValue.Length - 1));
+        System.Array.Clear(InputName, 0, InputName.Length);
+        System.Array.Clear(InputType, 0, InputType.Length);
+        System.Array.Clear(InputValue, 0, InputValue.Length);
     }
     #endregion
     #region "Yes Button Click Event"
@@ -166,7 +169,8 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
         FileName = Path.GetFileName(hdfname.Value);
         if (System.IO.File.Exists(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName)))
         {
-            System.IO.File.Delete(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName));
+            if (MarketStatsSelectFile.HasFile)
+                System.IO.File.Delete(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName));
 
             path = string.Empty;
             path1 = string.Empty;
@@ -177,7 +181,8 @@ public partial class management_ImportMargin_BSECOMM : System.Web.UI.Page
             TransctionDescription objTransctionDescription = new TransctionDescription();
             FileName = Path.GetFileName(hdfname.Value);
             string strFileName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
-            MarketStatsSelectFile.PostedFile.SaveAs(strFileName);
+            if (MarketStatsSelectFile.HasFile)
+                MarketStatsSelectFile.PostedFile.SaveAs(strFileName);
             string DestPath = strFileName;
             FileInfo file = new FileInfo(DestPath);
             path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);

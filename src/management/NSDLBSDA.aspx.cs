@@ -18,11 +18,8 @@ public partial class management_Import_NSDLBSDA : System.Web.UI.Page
     #region Page Events
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string UrlChk = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(UrlChk);
-        }
+        string UrlChk = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(UrlChk);
     }
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -39,6 +36,7 @@ public partial class management_Import_NSDLBSDA : System.Web.UI.Page
     {
         #region Variable Declaration
         string tempFileName = string.Empty;   //temp file name
+        string sFilepath = string.Empty;      //the copy the database reads
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         #endregion
@@ -49,12 +47,13 @@ public partial class management_Import_NSDLBSDA : System.Web.UI.Page
 
             string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);    // Get the File Name from the Path
             tempFileName = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            tempFileName = Path.ChangeExtension(tempFileName, ".csv");
 
             OFDSelectFile.PostedFile.SaveAs(tempFileName);
             FileInfo SaveFile = new FileInfo(tempFileName);
 
             string sPath = System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"];
-            string sFilepath = Path.Combine(sPath, FileName);
+            sFilepath = Path.Combine(sPath, FileName);
             FileInfo f = new FileInfo(tempFileName);
             //writing the file  to server machine 
             String[] procparam = new String[4];
@@ -117,14 +116,6 @@ public partial class management_Import_NSDLBSDA : System.Web.UI.Page
 
                     #endregion
                 }
-                if (System.IO.File.Exists(tempFileName))
-                {
-                    System.IO.File.Delete(tempFileName);
-                }
-                if (System.IO.File.Exists(sFilepath))
-                {
-                    System.IO.File.Delete(sFilepath);
-                }
             }
 
 
@@ -134,7 +125,18 @@ public partial class management_Import_NSDLBSDA : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript18", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(tempFileName))
+            {
+                System.IO.File.Delete(tempFileName);
+            }
+            if (System.IO.File.Exists(sFilepath))
+            {
+                System.IO.File.Delete(sFilepath);
+            }
         }
     }
     

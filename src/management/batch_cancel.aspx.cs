@@ -105,7 +105,11 @@ public partial class management_batch_cancel : System.Web.UI.Page
                 c = c + ",'" + gridSummary.Rows[i].Cells[1].Text + "'";
             }
         }
-        
+        if (c == "")
+        {
+            System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "di", "alert('Select the batches to cancel');", true);
+            return;
+        }
         c = c.Substring(1);
         
         using (SqlConnection sqlCon = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
@@ -116,7 +120,7 @@ public partial class management_batch_cancel : System.Web.UI.Page
             }
            try
             {
-                if (Request.QueryString["DP"].ToString() == "NSDL" && flout.HasFile)
+                if (Request.QueryString["DP"].ToString() == "NSDL" && flout.HasFile && fltext.HasFile)
                 {
                     string txt = "";
                     using (StreamReader sr = new StreamReader(flout.PostedFile.InputStream))
@@ -185,7 +189,7 @@ public partial class management_batch_cancel : System.Web.UI.Page
             catch
                {
                 System.Web.UI.ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as System.Web.UI.Page, HttpContext.Current.GetType(), "di", "alert('You are choosing different file type. Operation aborted.');", true);
-                System.Web.UI.ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as System.Web.UI.Page, HttpContext.Current.GetType(), "di", "alert('can not be Cancelled');", true);
+                System.Web.UI.ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as System.Web.UI.Page, HttpContext.Current.GetType(), "di2", "alert('can not be Cancelled');", true);
                    
                }
  
@@ -251,42 +255,48 @@ public partial class management_batch_cancel : System.Web.UI.Page
 
 
         ReportDocument cr = new ReportDocument();
-
-        using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
+        try
         {
-            using (SqlCommand cmd = new SqlCommand("Fetch_BatchPrinting_Data_NSDL_CDSL", con))
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
             {
-                cmd.CommandType = System.Data.CommandType.StoredProcedure;
-                cmd.Parameters.AddWithValue("@BatchNumber", BatchNumber);        
-                cmd.Parameters.AddWithValue("@WhichDp", Request.QueryString["DP"].ToString());
-
-                using (dataAdapter = new SqlDataAdapter(cmd))
+                using (SqlCommand cmd = new SqlCommand("Fetch_BatchPrinting_Data_NSDL_CDSL", con))
                 {
+                    cmd.CommandType = System.Data.CommandType.StoredProcedure;
+                    cmd.Parameters.AddWithValue("@BatchNumber", BatchNumber);        
+                    cmd.Parameters.AddWithValue("@WhichDp", Request.QueryString["DP"].ToString());
 
-                    objDsCrystalReport.Clear();
-                    dataAdapter.Fill(objDsCrystalReport);
+                    using (dataAdapter = new SqlDataAdapter(cmd))
+                    {
+
+                        objDsCrystalReport.Clear();
+                        dataAdapter.Fill(objDsCrystalReport);
 
 
+                    }
                 }
             }
+
+
+            string source = ConfigurationManager.AppSettings["DBConnectionDefault"];
+            string[] split = source.Split(';');
+
+            objDsCrystalReport.Tables[0].WriteXmlSchema(ConfigurationManager.AppSettings["SaveCSVsql"] + "\\Reports\\MatchedUnMatchedReportDataSetCDSL.xsd");
+
+            cr.Load(rptFileName);
+
+            cr.SetDataSource(objDsCrystalReport.Tables[0]);
+            cr.SetDatabaseLogon(split[2].Substring(split[2].IndexOf("=") + 1).Trim(), split[3].Substring(split[3].IndexOf("=") + 1).Trim(), split[0].Substring(split[0].IndexOf("=") + 1).Trim(), split[1].Substring(split[1].IndexOf("=") + 1).Trim(), false);
+
+
+            cr.SetParameterValue("@feild", feild);
+
+            cr.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, Response, true, pdfname);
         }
-
-
-        string source = ConfigurationManager.AppSettings["DBConnectionDefault"];
-        string[] split = source.Split(';');
-
-        objDsCrystalReport.Tables[0].WriteXmlSchema(ConfigurationManager.AppSettings["SaveCSVsql"] + "\\Reports\\MatchedUnMatchedReportDataSetCDSL.xsd");
-
-        cr.Load(rptFileName);
-
-        cr.SetDataSource(objDsCrystalReport.Tables[0]);
-        cr.SetDatabaseLogon(split[2].Substring(split[2].IndexOf("=") + 1).Trim(), split[3].Substring(split[3].IndexOf("=") + 1).Trim(), split[0].Substring(split[0].IndexOf("=") + 1).Trim(), split[1].Substring(split[1].IndexOf("=") + 1).Trim(), false);
-
-
-        cr.SetParameterValue("@feild", feild);
-
-        cr.ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, Response, true, pdfname);
-
+        finally
+        {
+            cr.Close();
+            cr.Dispose();
+        }
     
     }
 
@@ -321,6 +331,7 @@ public partial class management_batch_cancel : System.Web.UI.Page
             }
             catch
             {
+                System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "di", "alert('No exported file for this batch');", true);
             }
         
 

@@ -34,21 +34,17 @@ public partial class management_cdslISINMaster : System.Web.UI.Page
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string UrlChk = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(UrlChk);
-            
-        }
+        string UrlChk = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(UrlChk);
     }
     #endregion
     #region ArrayReset
    
     public void ClearArray()
     {
-        Array.Clear(InputName, 0, InputName.Length - 1);
-        Array.Clear(InputType, 0, InputType.Length - 1);
-        Array.Clear(InputValue, 0, InputValue.Length - 1);
+        Array.Clear(InputName, 0, InputName.Length);
+        Array.Clear(InputType, 0, InputType.Length);
+        Array.Clear(InputValue, 0, InputValue.Length);
     }
     #endregion
     #region ReadFile
@@ -61,19 +57,22 @@ public partial class management_cdslISINMaster : System.Web.UI.Page
     #region Save Button Events
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string filepath = string.Empty;
+        string sFilepath = string.Empty;
         try
         {
             string FileFullPath = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
 
             string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);    // Get the File Name from the Path
             string data;
-            string filepath = Path.Combine(ConfigurationManager.AppSettings["SaveCSV"], FileName);
+            filepath = Path.Combine(ConfigurationManager.AppSettings["SaveCSV"], FileName);
+            filepath = Path.ChangeExtension(filepath, ".csv");
 
             OFDSelectFile.SaveAs(MapPath(filepath));
             FileInfo SaveFile = new FileInfo(MapPath(filepath));
 
             string sPath = ConfigurationManager.AppSettings["SaveCSVsql"];
-            string sFilepath = Path.Combine(sPath, FileName);
+            sFilepath = Path.Combine(sPath, FileName);
             sFilepath = Path.ChangeExtension(sFilepath, ".csv");
 
             if (File.Exists(filepath))
@@ -127,7 +126,14 @@ public partial class management_cdslISINMaster : System.Web.UI.Page
                     }
                             
             }
-
+        }
+        catch (Exception Ex)
+            {
+                importstatus.Text = HttpUtility.HtmlEncode(Ex.Message.ToString())  + "<br>";
+                importstatus.Text += "Error importing. Please try again";
+            }
+        finally
+        {
             //Delete file from server's main folder.
             if (File.Exists(sFilepath))
             {
@@ -136,16 +142,11 @@ public partial class management_cdslISINMaster : System.Web.UI.Page
 
             //Delete from servers other folder.
 
-            if (File.Exists(filepath))
+            if (File.Exists(MapPath(filepath)))
             {
-                File.Delete(filepath);
+                File.Delete(MapPath(filepath));
             }
         }
-        catch (Exception Ex)
-            {
-                importstatus.Text = HttpUtility.HtmlEncode(Ex.Message.ToString())  + "<br>";
-                importstatus.Text += "Error importing. Please try again";
-            }
     }
     #endregion
 }

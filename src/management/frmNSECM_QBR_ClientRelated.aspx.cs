@@ -33,12 +33,9 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
     #region PreRender
     protected void Page_PreInit(Object sender, EventArgs e)
     {
-        // The access check runs only on the first GET, not on postbacks or callbacks.
-        if (!IsPostBack)
-        {
-            string url = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(url);
-        }
+        // The access check runs on every request: the first GET, postbacks and callbacks.
+        string url = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(url);
     }
     #endregion
 
@@ -231,6 +228,8 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
     protected void btnExport_Click(object sender, EventArgs e)
     {
         DataTable DtReportQuery = (DataTable)(Session["DtReportQuery"]);
+        if (DtReportQuery == null)
+            return;
         GenericExcelExport ExcelClass = new GenericExcelExport();
         GenericMethod GenericMethod = new GenericMethod();
         string filename = "";
@@ -255,9 +254,10 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
 
     private void BindQueryGrid()
     {
-        // Clear the flag first so a large earlier result can't set off another Excel export after
-        // a later small or empty query.
+        // Clear the flag and the stored table first so a large earlier result can't set off or feed
+        // another Excel export after a later small or empty query.
         grdReportQuery.JSProperties["cpExcel"] = null;
+        Session["DtReportQuery"] = null;
         System.Data.DataSet dsRecords = new System.Data.DataSet();
         string Segments = HdnBranch.Value;
         using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
@@ -313,8 +313,7 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
                         else
                         {
                             // btnExport_Click reads this Session entry. Only this branch sets it,
-                            // so after a small or empty result the export uses whatever table was
-                            // stored last.
+                            // so after a small or empty result there is no table to export.
                             Session["DtReportQuery"] = dsRecords.Tables[0];
                             grdReportQuery.JSProperties["cpExcel"] = "Y";
                             grdReportQuery.SettingsText.EmptyDataRow = "Big Data.Please Wait For Excel Generation!!!";

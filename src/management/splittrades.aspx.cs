@@ -21,11 +21,8 @@ public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!(IsPostBack))
-        {
-            string url = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(url);
-        }
+        string url = HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(url);
     }
     protected void Page_Load(object sender, EventArgs e)
     {

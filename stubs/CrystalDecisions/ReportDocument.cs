@@ -34,6 +34,15 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         public void SetParameterValue(string name, object value) { parameters[name] = value; }
 
+        // The stand-in holds only the data and parameters it was given: closing lets them go.
+        public void Close()
+        {
+            data = null;
+            parameters.Clear();
+        }
+
+        public void Dispose() { Close(); }
+
         public void ExportToHttpResponse(CrystalDecisions.Shared.ExportFormatType formatType, HttpResponse response, bool asAttachment, string attachmentName)
         {
             var lines = new List<string>();
