@@ -112,12 +112,11 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
 
     void ICallbackEventHandler.RaiseCallbackEvent(String eventArgument)
     {
-        string customerId = eventArgument.ToString();
             #region
 
             // The argument has the form "Kind~item;value,item;value". str[1] must exist for every
             // kind except ComboChange.
-            string[] str = customerId.Split('~');
+            string[] str = eventArgument.Split('~');
             string TxtName = "";
             string HdnFldVal = "";
             // ComboChange returns without setting data, so GetCallbackResult returns null for it.
@@ -127,43 +126,43 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
 
                 return;
             }
-            string[] TMelavar = str[1].Split(',');
+            string[] items = str[1].Split(',');
 
-            for (int i = 0; i < TMelavar.Length; i++)
+            for (int i = 0; i < items.Length; i++)
             {
                 if (str[0] != "Ac Name")
                 {
                     SubLedgerType = "";
-                    string[] ddd = TMelavar[i].Split(';');
+                    string[] itemParts = items[i].Split(';');
                     if (TxtName == "")
                     {
-                        TxtName = "'" + ddd[0] + "'";
-                        HdnFldVal = ddd[0] + ";"  + ddd[1];
+                        TxtName = "'" + itemParts[0] + "'";
+                        HdnFldVal = itemParts[0] + ";"  + itemParts[1];
                     }
                     else
                     {
-                        TxtName = TxtName + ",'" + ddd[0] + "'";
-                        HdnFldVal = HdnFldVal + "," + ddd[0] + ";"  + ddd[1];
+                        TxtName = TxtName + ",'" + itemParts[0] + "'";
+                        HdnFldVal = HdnFldVal + "," + itemParts[0] + ";"  + itemParts[1];
                     }
                 }
                 else
                 {
-                    string[] ddd = TMelavar[i].Split(';');
+                    string[] itemParts = items[i].Split(';');
                     // Ac Name items read "name-type;value". Each item overwrites SubLedgerType, so
                     // the type of the last item is the one sent back.
-                    string[] ddd1 = ddd[0].Split('-');
+                    string[] nameParts = itemParts[0].Split('-');
 
                     if (TxtName == "")
                     {
-                        TxtName = "'" + ddd1[0] + "'";
-                        HdnFldVal = "'" + ddd1[0] + "';" + ddd[1];
+                        TxtName = "'" + nameParts[0] + "'";
+                        HdnFldVal = "'" + nameParts[0] + "';" + itemParts[1];
                     }
                     else
                     {
-                        TxtName = TxtName + ",'" + ddd1[0] + "'";
-                        HdnFldVal = HdnFldVal + ",'" + ddd1[0] + "';" + ddd[1];
+                        TxtName = TxtName + ",'" + nameParts[0] + "'";
+                        HdnFldVal = HdnFldVal + ",'" + nameParts[0] + "';" + itemParts[1];
                     }
-                    SubLedgerType = ddd1[1];
+                    SubLedgerType = nameParts[1];
           
                 }
             }
@@ -332,7 +331,7 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
                 {
                     // The adapter is disposed even when Fill throws.
                     if (adp != null)
-                        ((IDisposable)adp).Dispose();
+                        adp.Dispose();
                 }
             }
         }
@@ -349,8 +348,8 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
     protected void cmbExport_SelectedIndexChanged(object sender, EventArgs e)
     {
         // Item values 1 to 4 choose PDF, XLS, RTF or CSV. Any other value writes nothing.
-        int Page = int.Parse(cmbExport.SelectedItem.Value.ToString());
-        switch (Page)
+        int FlagValue = int.Parse(cmbExport.SelectedItem.Value.ToString());
+        switch (FlagValue)
         {
             case 1:
                 {
@@ -376,10 +375,9 @@ public partial class management_frmNSECMQBR_ClientRelated : System.Web.UI.Page, 
     }
     protected void grdReportQuery_CustomCallback(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewCustomCallbackEventArgs e)
     {
-        string reportMode = e.Parameters;
         // "RowDel" empties the grid. Any other parameter runs the query again with the current
         // filter values.
-        if (reportMode == "RowDel")
+        if (e.Parameters == "RowDel")
         {
             grdReportQuery.DataSource = null;
             grdReportQuery.DataBind();
