@@ -52,12 +52,12 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
             }
             string fileTypes = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string filepath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string name11 = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + name11);
+            string FileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             UploadPath = System.IO.Path.ChangeExtension(UploadPath, ".csv");
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FileInfo SourceFileInfo = new FileInfo(UploadPath);
-            PathServerSql = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], name11);
+            PathServerSql = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
 
             FFIXCSV = new FileInfo(UploadPath);
             string[] P = new string[8];
@@ -123,8 +123,8 @@ public partial class management_Frm_INGXTRADES : System.Web.UI.Page
                     oGenericMethod = new GenericMethod();
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~" + "GS_DEBUGSTATE") == 1)
                     {
-                        string fileName = objtest.GetDate().ToString("yyyyMMddHHmmss");
-                        string fileLocation = "../ExportFiles/ServerDebugging/Import_Galaxy_Trades" + fileName + ".txt";
+                        string ddTime = objtest.GetDate().ToString("yyyyMMddHHmmss");
+                        string fileLocation = "../ExportFiles/ServerDebugging/Import_Galaxy_Trades" + ddTime + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(P, SpName), fileLocation, false);
                     }
 

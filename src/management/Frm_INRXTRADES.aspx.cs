@@ -67,7 +67,7 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
 
     protected void BtnSave_Click(object sender, System.EventArgs e)
     {
-        string lTributBatchReturn = string.Empty;
+        string PathServerSql = string.Empty;
         try
         {
             if (Session["userid"] == null || !OFDSelectFile.HasFile)
@@ -81,11 +81,11 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
             UploadPath = System.IO.Path.ChangeExtension(UploadPath, ".csv");
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FFIXCSV = new FileInfo(UploadPath);
-            lTributBatchReturn = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], lFileEXH);
+            PathServerSql = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], lFileEXH);
 
             string[] ParameterArray = new string[8];
             string ProcedureName = string.Empty;
-            System.IO.File.Copy(UploadPath, lTributBatchReturn, true);
+            System.IO.File.Copy(UploadPath, PathServerSql, true);
             if (OFDSelectFile.HasFile)
             {
 
@@ -129,7 +129,7 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
                     if (Convert.ToString(ComboChooseFile.SelectedItem.Value) == "0")
                     {
                         ProcedureName = "Import_RJOBrien_Trades";
-                        ParameterArray[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "250" + "|" + lTributBatchReturn.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
+                        ParameterArray[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "250" + "|" + PathServerSql.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[1] = "ModifyUser" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[2] = "ExcSegmt" + "|" + GenericStoreProcedure.ParamDBType.Int + "|" + "250" + "|" + HttpContext.Current.Session["usersegid"].ToString() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[3] = "CompanyID" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "15" + "|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
@@ -141,7 +141,7 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
                     else
                     {
                         ProcedureName = "Import_OpeningTrades_RJOBrien";
-                        ParameterArray[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "255" + "|" + lTributBatchReturn.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
+                        ParameterArray[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "255" + "|" + PathServerSql.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[1] = "CompanyID" + "|" + GenericStoreProcedure.ParamDBType.Varchar + "|" + "10" + "|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[2] = "SegmentID" + "|" + GenericStoreProcedure.ParamDBType.Int + "|" + "250" + "|" + HttpContext.Current.Session["usersegid"].ToString() + "|" + GenericStoreProcedure.ParamType.Input;
                         ParameterArray[3] = "ModifyUser" + "|" + GenericStoreProcedure.ParamDBType.Int + "|" + "50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Input;
@@ -219,9 +219,9 @@ public partial class management_Frm_INRXTRADES : System.Web.UI.Page, System.Web.
             {
                 System.IO.File.Delete(UploadPath);
             }
-            if (System.IO.File.Exists(lTributBatchReturn))
+            if (System.IO.File.Exists(PathServerSql))
             {
-                System.IO.File.Delete(lTributBatchReturn);
+                System.IO.File.Delete(PathServerSql);
             }
         }
     }
