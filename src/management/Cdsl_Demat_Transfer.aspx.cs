@@ -133,7 +133,7 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
         ViewState["SlipNumber"] = txtAccountNo.Text.Trim().Split(' ')[0];
         bind();
 
-        string msg = System.Web.HttpContext.Current.Session["usersegid"].ToString();
+        string userDpId = System.Web.HttpContext.Current.Session["usersegid"].ToString();
 
         using (SqlConnection sqlConnection = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
         {
@@ -141,7 +141,7 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
             {
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@dp", dp);
-                cmd.Parameters.AddWithValue("@dpId", msg);
+                cmd.Parameters.AddWithValue("@dpId", userDpId);
                 cmd.Parameters.AddWithValue("@benaccno", txtAccountNo.Text.Trim().Split(' ')[0]);
                 using (SqlDataAdapter adap = new SqlDataAdapter(cmd))
                 {
@@ -210,13 +210,13 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
 
     private bool Check_AccountNo_Dormancy(int UserAccDormancy)
     {
-        DataTable dtExchSegId = new DataTable();
+        DataTable dtDormancy = new DataTable();
         string strDormancyCondition = null;
         if (ViewState["dtExchSegId"] != null)
         {
             strDormancyCondition = "GlobalSettings_segmentID='" + ViewState["dtExchSegId"].ToString() + "' and GlobalSettings_Name='GS_Dormancy'";
-            dtExchSegId = oDBEngine.GetDataTable("Config_globalSettings", "GlobalSettings_Value", strDormancyCondition);
-            if (Convert.ToInt32(dtExchSegId.Rows[0][0].ToString()) < UserAccDormancy)
+            dtDormancy = oDBEngine.GetDataTable("Config_globalSettings", "GlobalSettings_Value", strDormancyCondition);
+            if (Convert.ToInt32(dtDormancy.Rows[0][0].ToString()) < UserAccDormancy)
             {
                 return true;
             }
@@ -387,8 +387,8 @@ public partial class management_Cdsl_Demat_Transfer : System.Web.UI.Page, System
 
         if (ViewState["BenAccountNumber"] != null)
         {
-            string test = System.Web.HttpContext.Current.Session["usersegid"].ToString() + ViewState["BenAccountNumber"].ToString();
-            exchangeId = oDBEngine.GetDataTable("master_cdslclients", "cdslClients_Exchangeid", "cdslclients_boid='" + test + "'").Rows[0][0].ToString();
+            string boId = System.Web.HttpContext.Current.Session["usersegid"].ToString() + ViewState["BenAccountNumber"].ToString();
+            exchangeId = oDBEngine.GetDataTable("master_cdslclients", "cdslClients_Exchangeid", "cdslclients_boid='" + boId + "'").Rows[0][0].ToString();
         }
 
         try
