@@ -19,7 +19,7 @@ public partial class management_DailyVariframe : System.Web.UI.Page
     public string[] InputValue = new string[5];
     string[] arrobj = new string[4];
     string IXfile_date = "";
-    int aa;
+    int lastIndex;
     #endregion
     DBEngine oDBEngine = new DBEngine(string.Empty);
 
@@ -86,8 +86,8 @@ public partial class management_DailyVariframe : System.Web.UI.Page
             {
 
                 arrobj = OFDSelectFile.PostedFile.FileName.ToString().ToLower().Split('\\');
-                aa = arrobj.Length - 1;
-                IXfile_date = arrobj[aa].ToString().Substring(7, 8);
+                lastIndex = arrobj.Length - 1;
+                IXfile_date = arrobj[lastIndex].ToString().Substring(7, 8);
                 string imp_year = IXfile_date.Substring(4, IXfile_date.Length - 4);
                 string imp_month = IXfile_date.Substring(2, IXfile_date.Length - 6);
                 string imp_day = IXfile_date.Substring(0, IXfile_date.Length - 6);

@@ -138,7 +138,7 @@ public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.
 
 
 
-        string cc = null;
+        string categoryCondition = null;
 
         foreach (ListItem li in chktradecategory.Items)
         {
@@ -146,28 +146,28 @@ public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.
             {
                 if (li.Value == "ALL")
                 {
-                    cc = "ALL";
+                    categoryCondition = "ALL";
                 }
-                else if (cc == null)
+                else if (categoryCondition == null)
                 {
-                    cc = "(customertrades_tradecategory LIKE  '" + li.Value.Replace("'", "''") + "%'";
+                    categoryCondition = "(customertrades_tradecategory LIKE  '" + li.Value.Replace("'", "''") + "%'";
                 }
                 else
                 {
-                    cc = cc + " or customertrades_tradecategory LIKE '" + li.Value.Replace("'", "''") + "%'";
+                    categoryCondition = categoryCondition + " or customertrades_tradecategory LIKE '" + li.Value.Replace("'", "''") + "%'";
                 }
             }
         }
 
-        if (cc != "ALL")
+        if (categoryCondition != "ALL")
         {
-            if (cc != null)
+            if (categoryCondition != null)
             {
-                cc = cc + " )";
+                categoryCondition = categoryCondition + " )";
             }
             else
             {
-                cc = null;
+                categoryCondition = null;
             }
         }
 
@@ -194,15 +194,15 @@ public partial class management_splittrades : System.Web.UI.Page, System.Web.UI.
                 cmd.Parameters.AddWithValue("@SettNo", Session["LastSettNo"].ToString().Substring(0, 7));
                 cmd.Parameters.AddWithValue("@SetType", Session["LastSettNo"].ToString().Substring(7, 1));
                 cmd.Parameters.AddWithValue("@type", "SELECT");
-                if (cc != null)
+                if (categoryCondition != null)
                 {
-                    if (cc == "ALL")
+                    if (categoryCondition == "ALL")
                     {
                         cmd.Parameters.AddWithValue("@custid", "ALL");
                     }
                     else
                     {
-                        cmd.Parameters.AddWithValue("@custid", cc);
+                        cmd.Parameters.AddWithValue("@custid", categoryCondition);
                     }
                 }
                 else
