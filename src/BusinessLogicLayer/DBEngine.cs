@@ -52,8 +52,7 @@ namespace BusinessLogicLayer
 
         public string GetDate(int style)
         {
-            SqlCommand command = new SqlCommand("select convert(varchar, getdate(), " + style + ")");
-            return Fill(command).Rows[0][0].ToString();
+            return Fill(new SqlCommand("select convert(varchar, getdate(), " + style + ")")).Rows[0][0].ToString();
         }
 
         public DataTable GetDataTable(string table, string fields, string where)

@@ -146,7 +146,7 @@ sealed class Session(TcpClient tcp)
     bool Login(byte[] d)
     {
         uint ver = BitConverter.ToUInt32(d, 4);
-        int packet = BitConverter.ToInt32(d, 8);
+        int packetSize = BitConverter.ToInt32(d, 8);
         string Field(int at) => Encoding.Unicode.GetString(d, BitConverter.ToUInt16(d, at), BitConverter.ToUInt16(d, at + 2) * 2);
         string db = Field(68);
         if (db == "") db = "postgres";
@@ -164,15 +164,15 @@ sealed class Session(TcpClient tcp)
             Send(o);
             return false;
         }
-        if (packet < 512 || packet > 32767) packet = 4096;
+        if (packetSize < 512 || packetSize > 32767) packetSize = 4096;
         o.EnvChange(1, db, "master");
         o.EnvCollation();
         o.EnvChange(2, "us_english", "");
         o.LoginAck(ver);
-        o.EnvChange(4, packet.ToString(), "4096");
+        o.EnvChange(4, packetSize.ToString(), "4096");
         o.Done(Out.TokDone, 0, 0, 0);
         Send(o);
-        ps.PacketSize = packet;
+        ps.PacketSize = packetSize;
         return true;
     }
 

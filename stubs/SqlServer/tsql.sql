@@ -7,7 +7,7 @@ create or replace function isnull(anycompatible, anycompatible) returns anycompa
   language sql immutable as $$ select coalesce($1, $2) $$;
 
 create or replace function getdate() returns timestamp
-  language sql stable as $$ select localtimestamp(3)::timestamp $$;
+  language sql stable as $$ select localtimestamp(3) $$;
 
 -- STUFF(s, start, length, insert)
 create or replace function stuff(text, integer, integer, text) returns text
